@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class EnemySpawnLimitInfo
+{
+    public int minLevel;
+    public int enemyLimit;
+}
