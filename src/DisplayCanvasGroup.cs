@@ -19,7 +19,7 @@ public class DisplayCanvasGroup : MonoBehaviour
         canvasGroup.alpha = fadeTimer;
     }
 
-    public void Display (bool display, bool instant)
+    public void Display (bool display, bool instant = false)
     {
         alphaTarget = display ? 1 : 0;
 

@@ -42,6 +42,7 @@ public class Enemy : MonoBehaviour
 
     public enum EnemyType
     {
+        Invalid,
         Regular,
         Fatty,
         Speedy,

@@ -360,11 +360,11 @@ public class EnemyControl : MonoBehaviour
                 // Get an available instance of the Enemy
                 Enemy newEnemy = GetFirstInactiveEnemy(spawnOrdering[indexInSpawnOrdering]);
                 // With no free instance the enemy is dropped and the kill target lowered, so the
-                // wave can still end; the ordering index does not advance, so that type is tried
-                // again for the next column.
+                // wave can still end; the slot is skipped, as in a mini wave.
                 if (newEnemy == null)
                 {
                     CurrentWaveKillTarget--;
+                    ++indexInSpawnOrdering;
                     continue;
                 }
 

@@ -364,6 +364,6 @@ public class GameController : MonoBehaviour
 
     public void StartGame()
     {
-        EnterState(State.Playing);
+        EnterState(State.SelectWeapon);
     }
 }

@@ -32,7 +32,7 @@ public class GameOverScreen : MonoBehaviour
         animationComponent.clip = animationClipDisplay;
 
         // Sampling at time 0 makes the first rendered frame match the clip's start.
-        DallaVo.AnimationHelper.SampleAnimationTime(animationComponent, animationComponent[animationComponent.clip.name], 0.0f, true);
+        AnimationHelper.SampleAnimation(animationComponent, animationComponent[animationComponent.clip.name], 0.0f, true);
 
         animationComponent.Play();
 
@@ -59,7 +59,7 @@ public class GameOverScreen : MonoBehaviour
 
                 animationComponent.clip = animationClipHide;
 
-                DallaVo.AnimationHelper.SampleAnimationTime(animationComponent, animationComponent[animationComponent.clip.name], 0.0f, true);
+                AnimationHelper.SampleAnimation(animationComponent, animationComponent[animationComponent.clip.name], 0.0f, true);
 
                 // Stop before Play so the hide clip restarts from its beginning.
                 animationComponent.Stop();

@@ -100,8 +100,8 @@ public class Gun : MonoBehaviour
         }
         else
         {
-            // Inactive targetting stays visible but at 0.1 alpha.
-            targettingAlpha = 0.1f;
+            // Inactive targetting stays visible but at the inactive alpha.
+            targettingAlpha = inactiveAlpha;
         }
 
         Color currentColor = targettingRenderer.material.GetColor("_Color");

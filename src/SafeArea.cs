@@ -18,8 +18,8 @@ public class SafeArea : MonoBehaviour
         float screenBottom = 0;
         if (!marketingBuild)
         {
-            screenTop = Screen.safeArea.yMin;
-            screenBottom = Screen.height - Screen.safeArea.yMax;
+            screenTop = Screen.height - Screen.safeArea.yMax;
+            screenBottom = Screen.safeArea.yMin;
         }
         else
         {

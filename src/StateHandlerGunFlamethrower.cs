@@ -153,9 +153,8 @@ public class StateHandlerGunFlamethrower : StateHandler
             currentHeadshotStreak ++;
             headshotStreakUi.ShowHeadshot ();
 
-            // Triggers at exactly 3 regardless of chainedHeadshotsToActivate; headshots while
-            // active are not counted.
-            if (currentHeadshotStreak == 3)
+            // Headshots while active are not counted.
+            if (currentHeadshotStreak == chainedHeadshotsToActivate)
             {
                 EnterState ();
             }

@@ -1353,7 +1353,7 @@ namespace Template
 
 		public bool CanAutoRestartGame
 		{
-            get { return (RuntimeConfiguration.gameSettings.autoRestartGame || levelCompleted) && !waitingForAutoStart; }
+            get { return (RuntimeConfiguration.gameSettings.autoRestartGame || levelCompleted) && !waitingForAutoRestart; }
 		}
 
 		bool waitingForAutoRestart;
@@ -2129,7 +2129,7 @@ namespace Template
                     for (int shuffleIndex = 0; shuffleIndex < notificationCount; shuffleIndex++)
                     {
                         int swapIndexOne = shuffleIndex;
-                        int swapIndexTwo = UnityEngine.Random.Range(0, notificationCount - 1);
+                        int swapIndexTwo = UnityEngine.Random.Range(0, notificationCount);
                         int temp = choices[swapIndexOne];
                         choices[swapIndexOne] = choices[swapIndexTwo];
                         choices[swapIndexTwo] = temp;
@@ -3050,6 +3050,7 @@ namespace Template
                     PanelData.storeBasicBounce.animation.Value = UiDataStorageNodeBounce.Animation.None;
                     PanelData.storePremiumBounce.animation.Value = UiDataStorageNodeBounce.Animation.None;
                     PanelData.storeEnvironmentBounce.animation.Value = UiDataStorageNodeBounce.Animation.None;
+                    PanelData.storeSpecialBounce.animation.Value = UiDataStorageNodeBounce.Animation.None;
                 }
             }
 
