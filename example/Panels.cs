@@ -1,0 +1,130 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DallaVo.Ui;
+using UnityEngine;
+
+namespace Example
+{
+    /// <summary>
+    /// The template's open panels (menus, settings, store, continue, consent...) seen through the ui
+    /// manager: their nodes printed by field name, buttons pressed and fields typed into as a tap would.
+    /// </summary>
+    public static class Panels
+    {
+        public static void Print(TextWriter output)
+        {
+            foreach (object panel in Shown())
+            {
+                var texts = new List<string>();
+                var buttons = new List<string>();
+                foreach (KeyValuePair<string, UiDataStorageNode> node in Nodes(panel))
+                {
+                    string value = node.Value?.ToString() ?? "";
+                    if (node.Value is UiDataStorageNodeButton)
+                    {
+                        buttons.Add(node.Key + (value == "enabled" ? "" : $"({value})"));
+                    }
+                    else if (value.Length > 0 && value != "shown" && value != "None")
+                    {
+                        texts.Add($"{node.Key}={value}");
+                    }
+                }
+                Wrap(output, $"  panel {Get(panel, "SceneName") ?? panel.GetType().Name}:", texts);
+                Wrap(output, "    buttons:", buttons);
+            }
+        }
+
+        /// <summary>Writes the items after the title, starting a new indented line past 120 characters.</summary>
+        static void Wrap(TextWriter output, string title, List<string> items)
+        {
+            string line = title;
+            foreach (string item in items)
+            {
+                if (line.Length + item.Length > 120 && line != title)
+                {
+                    output.WriteLine(line);
+                    line = "     ";
+                }
+                line += " " + item;
+            }
+            output.WriteLine(line);
+        }
+
+        /// <summary>Presses a button or switch of a shown panel; false (and a message) when none has it.</summary>
+        public static bool Press(string node)
+        {
+            return Use<UiDataStorageNodeButton>("a button", node, "Press", node);
+        }
+
+        /// <summary>
+        /// Types text into an input field of a shown panel, else into the device keyboard a pressed node
+        /// opened; false (and a message) when there is neither.
+        /// </summary>
+        public static bool Type(string node, string text)
+        {
+            if (Has<UiDataStorageNodeInputField>(node))
+            {
+                return Use<UiDataStorageNodeInputField>("an input field", node, "TypeText", node, text);
+            }
+            object keyboard = EngineHost.FindAll<DallaVo.Utilities.KeyboardManager>(true).FirstOrDefault();
+            if (keyboard != null && (bool)Call(keyboard, "Type", text))
+            {
+                return true;
+            }
+            Console.WriteLine($"no open panel has an input field '{node}' and no keyboard is open");
+            return false;
+        }
+
+        static bool Has<TNode>(string node)
+        {
+            return Shown().SelectMany(Nodes).Any(pair => pair.Key == node && pair.Value is TNode);
+        }
+
+        static bool Use<TNode>(string kind, string node, string method, params object[] arguments)
+        {
+            if (!Has<TNode>(node))
+            {
+                Console.WriteLine($"no open panel has {kind} '{node}'");
+                return false;
+            }
+            if (!(bool)Call(Manager(), method, arguments))
+            {
+                Console.WriteLine($"'{node}' did not respond (disabled or input blocked)");
+                return false;
+            }
+            return true;
+        }
+
+        static object Call(object target, string method, params object[] arguments)
+        {
+            return target.GetType().GetMethod(method, arguments.Select(argument => argument.GetType()).ToArray()).Invoke(target, arguments);
+        }
+
+        static object Manager()
+        {
+            return EngineHost.FindAll<Template.TemplateUiManager>(true).FirstOrDefault();
+        }
+
+        /// <summary>The open panels that are shown, newest first.</summary>
+        static IEnumerable<object> Shown()
+        {
+            object manager = Manager();
+            var open = manager == null ? null : Get(manager, "OpenPanels") as IEnumerable;
+            return open == null ? new object[0] : open.Cast<object>().Where(panel => (bool)Get(panel, "Visible")).Reverse().ToList();
+        }
+
+        static IEnumerable<KeyValuePair<string, UiDataStorageNode>> Nodes(object panel)
+        {
+            var data = Get(panel, "Data");
+            return data == null ? new KeyValuePair<string, UiDataStorageNode>[0] : (IEnumerable<KeyValuePair<string, UiDataStorageNode>>)Get(data, "Nodes");
+        }
+
+        static object Get(object owner, string property)
+        {
+            return owner.GetType().GetProperty(property)?.GetValue(owner);
+        }
+    }
+}

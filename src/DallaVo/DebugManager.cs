@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+
+namespace DallaVo
+{
+    /// <summary>
+    /// Holds the debug options: properties marked with [DebugManager.Option] on the managers (found when this
+    /// manager initialises) or on any object passed to RegisterOptions. An option is read and set by its path.
+    /// </summary>
+    public class DebugManager : Manager
+    {
+        [Flags]
+        public enum OptionFlag
+        {
+            HideValue = 1 << 0,
+            CloseWhenPressed = 1 << 1,
+        }
+
+        /// <summary>
+        /// Marks a property as a debug option; the path names it ("Menu/Item").
+        /// </summary>
+        [AttributeUsage(AttributeTargets.Property)]
+        public sealed class OptionAttribute : Attribute
+        {
+            public OptionAttribute(string path, OptionFlag flags = 0)
+            {
+                Path = path;
+                Flags = flags;
+            }
+
+            public string Path { get; }
+            public OptionFlag Flags { get; }
+        }
+
+        private readonly Dictionary<string, KeyValuePair<object, PropertyInfo>> options = new Dictionary<string, KeyValuePair<object, PropertyInfo>>();
+
+        /// <summary>
+        /// Paths of the registered options.
+        /// </summary>
+        public IEnumerable<string> OptionPaths => options.Keys;
+
+        protected override void OnInitialise()
+        {
+            base.OnInitialise();
+
+            foreach (var manager in Initialiser.Managers)
+            {
+                RegisterOptions(manager);
+            }
+        }
+
+        /// <summary>
+        /// Registers every option property of the target (public or not, inherited ones too).
+        /// </summary>
+        public void RegisterOptions(object target)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                foreach (var property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var option = property.GetCustomAttribute<OptionAttribute>();
+                    if (option != null && !options.ContainsKey(option.Path))
+                    {
+                        options.Add(option.Path, new KeyValuePair<object, PropertyInfo>(target, property));
+                    }
+                }
+            }
+        }
+
+        public OptionFlag GetOptionFlags(string path)
+        {
+            return GetOption(path).Value.GetCustomAttribute<OptionAttribute>().Flags;
+        }
+
+        /// <summary>
+        /// Current value of the option, or null when it has no getter.
+        /// </summary>
+        public object GetOptionValue(string path)
+        {
+            var option = GetOption(path);
+            return option.Value.GetMethod == null ? null : option.Value.GetValue(option.Key);
+        }
+
+        /// <summary>
+        /// Sets the option, converting the value (text included) to the property's type.
+        /// </summary>
+        public void SetOptionValue(string path, object value)
+        {
+            var option = GetOption(path);
+            var type = option.Value.PropertyType;
+            if (value != null && !type.IsInstanceOfType(value))
+            {
+                value = type.IsEnum ? Enum.Parse(type, value.ToString()) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            }
+
+            option.Value.SetValue(option.Key, value);
+        }
+
+        private KeyValuePair<object, PropertyInfo> GetOption(string path)
+        {
+            if (!options.TryGetValue(path, out var option))
+            {
+                throw new ArgumentException($"No debug option '{path}'.", nameof(path));
+            }
+
+            return option;
+        }
+    }
+}

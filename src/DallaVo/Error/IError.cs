@@ -1,0 +1,9 @@
+namespace DallaVo.Error
+{
+    /// <summary>
+    /// An error passed to an operation's failure callback.
+    /// </summary>
+    public interface IError
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using DallaVo.Ui;
+
+namespace Template
+{
+    [Serializable]
+    public class UiDataStorageNodeSelectorStoreProductState : UiDataStorageNodeSelector<TemplateGameManager.StoreProductState>
+    {
+    }
+}
