@@ -3900,7 +3900,7 @@ namespace Template
 					} while (timer < 4.0f);
 				}
 
-                yield return new WaitForSeconds(1.0f);
+                yield return new WaitForSecondsRealtime(1.0f);
 
                 onComplete(purchaseProductList[index]);
             }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: coroutines, WaitForSeconds, AsyncOperation and ResourceRequest.
+// Stand-in for the Unity engine: coroutines, WaitForSeconds, WaitForSecondsRealtime, AsyncOperation and ResourceRequest.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,6 +136,25 @@ namespace UnityEngine
         {
             this.seconds = seconds;
         }
+    }
+
+    /// <summary>
+    /// Waits on unscaled time: a nested routine that runs until the time has passed.
+    /// </summary>
+    public sealed class WaitForSecondsRealtime : IEnumerator
+    {
+        private readonly float resumeTime;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            resumeTime = Time.realtimeSinceStartup + time;
+        }
+
+        public object Current => null;
+
+        public bool MoveNext() => Time.realtimeSinceStartup < resumeTime;
+
+        public void Reset() { }
     }
 
     /// <summary>
