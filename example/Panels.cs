@@ -60,6 +60,36 @@ namespace Example
         }
 
         /// <summary>
+        /// Presses the button of that field name in cell n (from 0, in printed order) of a shown panel's lists,
+        /// e.g. a store product; false (and a message) when there is none.
+        /// </summary>
+        public static bool Press(string node, int cell)
+        {
+            foreach (object panel in Shown())
+            {
+                UiDataStorageNode template = Nodes(panel).FirstOrDefault(pair => pair.Key == node).Value;
+                UiDataStorageNodeCell found = Nodes(panel).SelectMany(pair => Cells(pair.Value)).ElementAtOrDefault(cell);
+                if (template != null && found != null && found.Nodes.TryGetValue(template, out var button) && button is UiDataStorageNodeButton)
+                {
+                    if ((bool)Get(Manager(), "InputBlocked") || !((UiDataStorageNodeButton)button).Press())
+                    {
+                        Console.WriteLine($"'{node}' {cell} did not respond (disabled or input blocked)");
+                        return false;
+                    }
+                    return true;
+                }
+            }
+            Console.WriteLine($"no open panel has a button '{node}' in cell {cell}");
+            return false;
+        }
+
+        static IEnumerable<UiDataStorageNodeCell> Cells(UiDataStorageNode node)
+        {
+            return node is UiDataStorageNodeCell cell ? new[] { cell }
+                : node is UiDataStorageNodeList list ? list.Elements.SelectMany(Cells) : new UiDataStorageNodeCell[0];
+        }
+
+        /// <summary>
         /// Types text into an input field of a shown panel, else into the device keyboard a pressed node
         /// opened; false (and a message) when there is neither.
         /// </summary>

@@ -96,12 +96,12 @@ namespace Example
             return new Enemy.AnimationInfo { state = state, animationName = name, animationLength = length };
         }
 
-        /// <summary>The flying copy of a part: a rigidbody and collider that sink once they land on the Floor.</summary>
+        /// <summary>The flying copy of a part: blown away from the shot, it sinks once it lands on the Floor.</summary>
         static DetachableBodyPart Detachable(string name, Transform model, GameObject attached)
         {
             GameObject go = Child(name, model, new Vector3(0, 1, 0));
             BoxCollider box = Box(go, Vector3.one, GameEnums.Layer.DeadEnemy);
-            return Fill(go.AddComponent<DetachableBodyPart>(), "cachedRigidbody", go.AddComponent<Rigidbody>(), "attachedBodyPart", attached,
+            return Fill(go.AddComponent<DetachableBodyPart>(), "forceMultiplier", 300f, "upwardsModifier", 5f, "cachedRigidbody", go.AddComponent<Rigidbody>(), "attachedBodyPart", attached,
                 "enableVfxOnDetachObjects", new[] { Make<ParticleSystem>("Blood", go.transform).gameObject }, "originalParent", model,
                 "attachedLayer", GameEnums.Layer.Enemy, "detachedLayer", GameEnums.Layer.DeadEnemy, "cachedCollider", box);
         }

@@ -13,7 +13,7 @@ namespace Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: wait <seconds> | tap | key <name> | press <node> | type <node> <text> | weapon <n> | pause | resume | show | quit";
+        const string Help = "commands: wait <seconds> | tap | key <name> | press <node> [<cell>] | type <node> <text> | weapon <n> | pause | resume | show | log | quit";
 
         public static void Main()
         {
@@ -77,7 +77,7 @@ namespace Example
                     EngineHost.KeyDown(argument);
                     break;
                 case "press":
-                    step = Panels.Press(argument);
+                    step = words.Length > 2 && int.TryParse(words[2], out int cell) ? Panels.Press(argument, cell) : Panels.Press(argument);
                     break;
                 case "type":
                     step = Panels.Type(argument, words.Length > 2 ? words[2] : "");
@@ -90,6 +90,9 @@ namespace Example
                     EngineHost.ApplicationPause(words[0] == "pause");
                     return true;
                 case "show":
+                    return true;
+                case "log":
+                    View.PrintAnalytics(output);
                     return true;
                 case "quit":
                     return false;

@@ -175,12 +175,14 @@ namespace Example
             // The flamethrower sits on its own root: the player is hidden at its Start, and the
             // flamethrower must still start and listen for the first bullet's end.
             Transform flameRoot = NewRoot("Flamethrower");
+            AudioSourceController flameAudio = Fill(Audio("FlameAudio", flameRoot), "fadeSpeed", 2f);
+            flameAudio.GetComponent<AudioSource>().loop = true;
             var flamethrower = Fill(flameRoot.gameObject.AddComponent<StateHandlerGunFlamethrower>(), "gameController", gameController, "player", player,
                 "particleSystemsFlame", new[] { Make<ParticleSystem>("Flame", gunTransform), Make<ParticleSystem>("FlameSmoke", gunTransform) },
                 "rayOrigin", aim, "gun", gun, "cameraShake", shake, "chainedHeadshotsToActivate", 3, "rayLength", 12f,
                 "rayLayerMask", Mask(GameEnums.Layer.Enemy), "rayAccelerationDuration", 0.5f, "applyDamageDelay", 0.2f,
                 "stateTimer", Fill(flameRoot.gameObject.AddComponent<Game.Timer.BaseTimer>(), "duration", 5f), "aimSpeedMultiplier", 3f,
-                "headshotStreakUi", streak, "gameCamera", gameCamera, "audioSourceController", Audio("FlameAudio", flameRoot),
+                "headshotStreakUi", streak, "gameCamera", gameCamera, "audioSourceController", flameAudio,
                 "hapticController", Make<HapticController>("FlameHaptic", flameRoot));
 
             Fill(player, "gun", gun, "stateHandlerFlamethrower", flamethrower, "killZoneTransform", killZone, "bodyTransform", body,
@@ -208,7 +210,8 @@ namespace Example
                     Area("SpawnAhead", new Vector3(0, -0.5f, 45), new Vector3(6, 0.1f, 6))
                 });
 
-            // Environment pieces scroll back one spacing per level; the landscape walls stop missed bullets.
+            // Environment pieces scroll back one spacing per level. Missed bullets end on the landscape walls beside the
+            // near road (bouncing while they have health left) or, further out, silently on the BulletEndCatcher.
             Transform environment = NewRoot("Environment");
             var pieces = new GameObject[3];
             for (int i = 0; i < pieces.Length; i++)
@@ -219,10 +222,10 @@ namespace Example
             Fill(environment.gameObject.AddComponent<EnvironmentControl>(), "gameController", gameController, "environmentObjects", pieces,
                 "landscapeSpacing", 60f, "moveSpeed", 40f, "enemyControl", enemyControl);
             Transform landscape = NewRoot("Landscape");
-            Box(Child("WallLeft", landscape, new Vector3(-14, 1, 25)), new Vector3(1, 4, 72), GameEnums.Layer.Landscape);
-            Box(Child("WallRight", landscape, new Vector3(14, 1, 25)), new Vector3(1, 4, 72), GameEnums.Layer.Landscape);
+            Box(Child("WallLeft", landscape, new Vector3(-14, 1, 9.5f)), new Vector3(1, 4, 41), GameEnums.Layer.Landscape);
+            Box(Child("WallRight", landscape, new Vector3(14, 1, 9.5f)), new Vector3(1, 4, 41), GameEnums.Layer.Landscape);
             Box(Child("WallBack", landscape, new Vector3(0, 1, -11)), new Vector3(30, 4, 1), GameEnums.Layer.Landscape);
-            Box(Child("BulletEndCatcher", landscape, new Vector3(0, 1, 61)), new Vector3(30, 4, 1), GameEnums.Layer.Landscape);
+            Box(Child("BulletEndCatcher", landscape, new Vector3(0, 1, 61)), new Vector3(80, 4, 1), GameEnums.Layer.Landscape);
             Transform floor = NewRoot("Floor");
             floor.localPosition = new Vector3(0, -0.5f, 25);
             Box(floor.gameObject, new Vector3(60, 1, 100), GameEnums.Layer.Floor);

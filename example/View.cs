@@ -61,6 +61,24 @@ namespace Example
             logShown = log.Count;
         }
 
+        static int firebaseShown, gameAnalyticsShown;
+
+        /// <summary>Prints the lines the Firebase and GameAnalytics stand-ins recorded since the last call.</summary>
+        public static void PrintAnalytics(TextWriter output)
+        {
+            firebaseShown = PrintNew(output, "firebase", Firebase.Analytics.FirebaseAnalytics.Log, firebaseShown);
+            gameAnalyticsShown = PrintNew(output, "gameanalytics", GameAnalyticsSDK.GameAnalytics.Log, gameAnalyticsShown);
+        }
+
+        static int PrintNew(TextWriter output, string name, List<string> log, int shown)
+        {
+            foreach (string entry in log.Skip(shown))
+            {
+                output.WriteLine($"  {name}: {entry}");
+            }
+            return log.Count;
+        }
+
         static List<string> Screen(GameController controller)
         {
             var shown = new List<string>();

@@ -63,7 +63,7 @@ namespace Template
     }
 
     /// <summary>
-    /// One experiment variable and its value.
+    /// One experiment variable and its value (an experiment, or a test, may set it).
     /// </summary>
     public class ExperimentVariable<TValue>
     {
@@ -72,6 +72,6 @@ namespace Template
             Value = value;
         }
 
-        public TValue Value { get; }
+        public TValue Value { get; set; }
     }
 }

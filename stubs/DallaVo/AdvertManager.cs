@@ -80,9 +80,9 @@ namespace DallaVo.Utilities.Adverts
         public bool TrackingEnabled => true;
         public string Identifier => "3F2504E0-4F89-41D3-9A0C-0305E82C3301";
         /// <summary>
-        /// Consent rules (GDPR) apply to this device.
+        /// Consent rules (GDPR) apply to this device (a test may turn them off).
         /// </summary>
-        public bool GdprApplicable => true;
+        public bool GdprApplicable { get; set; } = true;
 
         public bool AgeConfirmed { get; private set; }
         public bool AcceptedAds { get; private set; }
@@ -188,6 +188,11 @@ namespace DallaVo.Utilities.Adverts
         }
 
         /// <summary>
+        /// How the adverts shown end: completed unless a test sets Cancelled or Error.
+        /// </summary>
+        public AdvertServedStatus DisplayOutcome { get; set; }
+
+        /// <summary>
         /// False when no advert of the type is loaded. An interstitial or rewarded advert is used up; a banner stays.
         /// </summary>
         public bool DisplayAdvert(AdType type, Action completeAction, Action cancelledAction, Action<string> failedAction,
@@ -206,6 +211,12 @@ namespace DallaVo.Utilities.Adverts
             Log.Add("Display " + type + (placement != null ? " " + placement : ""));
 
             EngineHost.NextFrame(() => {
+                if (DisplayOutcome != AdvertServedStatus.Default)
+                {
+                    if (DisplayOutcome == AdvertServedStatus.Cancelled) cancelledAction?.Invoke(); else failedAction?.Invoke("no fill");
+                    return;
+                }
+
                 if (type == AdType.VideoReward)
                 {
                     rewardAction?.Invoke(RewardName, RewardAmount);

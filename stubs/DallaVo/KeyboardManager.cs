@@ -7,7 +7,6 @@ namespace DallaVo.Utilities
     {
         private Action<string> completionAction;
 
-        public bool IsOpen => completionAction != null;
         /// <summary>
         /// The text the keyboard opened with.
         /// </summary>

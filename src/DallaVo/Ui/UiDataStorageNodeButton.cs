@@ -51,6 +51,16 @@ namespace DallaVo.Ui
         [UnityEngine.SerializeField]
         private string title;
 
+        public UiDataStorageNodeUrlButton()
+        {
+        }
+
+        public UiDataStorageNodeUrlButton(string url, string title)
+        {
+            this.url = url;
+            this.title = title;
+        }
+
         public string Url => url;
         public string Title => title;
 

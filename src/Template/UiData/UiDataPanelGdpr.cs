@@ -17,10 +17,10 @@ namespace Template
         public UiDataStorageNodeButton sendButton;
         public UiDataStorageNodeButton forgetButton;
         public UiDataStorageNodeButton accessButton;
-        public UiDataStorageNodeUrlButton policyButton;
-        public UiDataStorageNodeUrlButton partnerButton;
-        public UiDataStorageNodeUrlButton iosResetButton;
-        public UiDataStorageNodeUrlButton androidResetButton;
+        public UiDataStorageNodeUrlButton policyButton = new UiDataStorageNodeUrlButton("https://privacy.example/policy", "Privacy Policy");
+        public UiDataStorageNodeUrlButton partnerButton = new UiDataStorageNodeUrlButton("https://privacy.example/partners", "Our Partners");
+        public UiDataStorageNodeUrlButton iosResetButton = new UiDataStorageNodeUrlButton("https://privacy.example/reset-ios", "Reset Advertising Identifier");
+        public UiDataStorageNodeUrlButton androidResetButton = new UiDataStorageNodeUrlButton("https://privacy.example/reset-android", "Reset Advertising ID");
         public UiDataStorageNodeSwitch ageSwitch;
         public UiDataStorageNodeSwitch adsSwitch;
         public UiDataStorageNodeSwitch analyticsSwitch;
@@ -29,8 +29,9 @@ namespace Template
         public UiDataStorageNodeInputField emailButton;
         public UiDataStorageNodeText idfaText;
         public UiDataStorageNodeText accessTitleText;
-        public string accessTitle;
-        public string deleteTitle;
-        public string webClose;
+        public string accessTitle = "ACCESS MY DATA";
+        public string deleteTitle = "DELETE MY DATA";
+        // A localisation key.
+        public string webClose = "gdpr.web_close";
     }
 }

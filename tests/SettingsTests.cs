@@ -1,0 +1,159 @@
+using System.IO;
+using System.Linq;
+using DallaVo;
+using DallaVo.LocalNotifications;
+using DallaVo.Utilities;
+using Firebase.Analytics;
+using Template;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SettingsTests
+    {
+        static UiDataPanelMainMenu Menu(TestGame game)
+        {
+            return (UiDataPanelMainMenu)game.Panel("uiscene_main_menu").Data;
+        }
+
+        static TestGame AtTheMenu()
+        {
+            var game = new TestGame();
+            game.Do("wait 1", "press acceptButton", "wait 1");
+            return game;
+        }
+
+        [Fact]
+        public void SettingsPauseTheGameAndClosingThemUnpausesIt()
+        {
+            var game = AtTheMenu();
+
+            game.Do("press settingsButton", "wait 1");
+            Assert.True(Menu(game).settingsMenuSelector.CurrentBooleanState);
+            Assert.Equal(0f, Time.timeScale);
+
+            // An application pause and resume while the settings are open leaves the game paused.
+            game.Do("pause", "resume", "wait 1");
+            Assert.Equal(0f, Time.timeScale);
+
+            game.Do("press settingsCloseButton", "wait 1");
+            Assert.False(Menu(game).settingsMenuSelector.CurrentBooleanState);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void SettingsAndTheNameAreAppliedSavedAndShownAgainAfterARestart()
+        {
+            var game = AtTheMenu();
+            game.Do("press settingsButton", "wait 1");
+
+            Assert.True(game.Do("press soundButton"));
+            Assert.Equal(0f, AudioListener.volume);
+            Assert.False(Menu(game).soundEnabledSelector.CurrentBooleanState);
+            Assert.False(game.Do("press musicButton"));
+
+            Assert.True(game.Do("press hapticButton"));
+            Assert.False(HapticFeedback.enabled);
+
+            game.Do("press nameButton");
+            Assert.Equal("", game.Manager<KeyboardManager>().Text);
+            Assert.True(game.Do("type name Road Warrior"));
+            Assert.Equal("Road Warrior", Menu(game).nameText.text.Value);
+            game.Do("press settingsCloseButton", "wait 1");
+
+            // A new process starts at full volume with haptics on.
+            AudioListener.volume = 1f;
+            HapticFeedback.enabled = true;
+            game.Restart();
+            game.Do("wait 1");
+
+            Assert.Null(game.Panel("uiscene_gdpr"));
+            Assert.Equal(0f, AudioListener.volume);
+            Assert.False(HapticFeedback.enabled);
+            var menu = Menu(game);
+            Assert.False(menu.soundEnabledSelector.CurrentBooleanState);
+            Assert.False(menu.musicButton.pressEnabled.Value);
+            Assert.False(menu.hapticEnabledSelector.CurrentBooleanState);
+            Assert.Equal("Road Warrior", menu.nameText.text.Value);
+
+            game.Do("press settingsButton", "wait 1", "press nameButton");
+            Assert.Equal("Road Warrior", game.Manager<KeyboardManager>().Text);
+
+            game.Do("press soundButton");
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.True(menu.musicButton.pressEnabled.Value);
+        }
+
+        [Fact]
+        public void PauseStopsTheGameClockResumeRestartsItAndAnalyticsLogsThePause()
+        {
+            var game = AtTheMenu();
+            int logged = FirebaseAnalytics.Log.Count;
+            game.Do("wait 1", "pause");
+            Assert.Contains(FirebaseAnalytics.Log.Skip(logged), line => line.StartsWith("LogEvent Paused TimeInMenu="));
+            game.Do("resume");
+
+            game.StartLevel();
+            Assert.Equal(GameController.State.Playing, game.Controller.CurrentState);
+            logged = FirebaseAnalytics.Log.Count;
+            PlayerPrefs.SetInt("SettingsTests", 1);
+
+            game.Do("pause");
+            Assert.Contains(FirebaseAnalytics.Log.Skip(logged), line => line.StartsWith("LogEvent Paused Session="));
+            Assert.Contains("SettingsTests", File.ReadAllText(Path.Combine(game.DataFolder, "PlayerPrefs.json")));
+
+            float clock = Time.time;
+            Vector3 zombie = EngineHost.FindAll<Enemy>().First(enemy => enemy.IsActiveAndAlive).Position;
+            game.Do("wait 2");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(clock, Time.time);
+            Assert.Equal(zombie, EngineHost.FindAll<Enemy>().First(enemy => enemy.IsActiveAndAlive).Position);
+
+            game.Do("resume", "wait 1");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Time.time > clock);
+        }
+
+        [Fact]
+        public void NotificationsAreScheduledOnPauseAfterARecordAndCancelledOnResume()
+        {
+            var game = AtTheMenu();
+            var notifications = game.Manager<LocalNotificationManager>();
+
+            // The launch menu is no record state: nothing is scheduled.
+            game.Do("pause");
+            Assert.Empty(notifications.Scheduled);
+            game.Do("resume");
+
+            // A player with one game played before sets a record.
+            PlayerPrefs.SetInt("GameManager_NumberOfPlays", 1);
+            PlayerPrefs.Save();
+            game.Restart();
+            notifications = game.Manager<LocalNotificationManager>();
+            game.StartLevel();
+            for (int i = 0; i < 30 && game.Panel("uiscene_continue") == null; i++)
+            {
+                game.Do("wait 1");
+            }
+            game.Do("press noThanksButton", "wait 1");
+            Assert.NotNull(game.Panel("uiscene_main_menu"));
+
+            game.Do("pause");
+            var data = game.Manager<DallaVo.DataManagement.DataManager>();
+            var texts = Enumerable.Range(1, 10).Select(n => data.ConvertLocalisationText("notification.notification_" + n.ToString("00"))).ToList();
+            Assert.InRange(notifications.Scheduled.Count, 2, 3);
+            Assert.All(notifications.Scheduled, notification =>
+            {
+                Assert.Equal(Application.productName, notification.Title);
+                Assert.DoesNotContain("notification_", notification.Text);
+                Assert.Contains(notification.Text, texts);
+            });
+            Assert.Equal(notifications.Scheduled.Count, notifications.Scheduled.Select(notification => notification.Text).Distinct().Count());
+            Assert.Equal(24 * 60, notifications.Scheduled[0].Delay.TotalMinutes);
+
+            game.Do("resume");
+            Assert.Empty(notifications.Scheduled);
+        }
+    }
+}
