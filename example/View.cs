@@ -10,11 +10,12 @@ namespace Example
 {
     /// <summary>
     /// Prints what a player would see: game state and level, live zombies, coins, the texts on screen,
-    /// the open panels and the new log lines.
+    /// the open panels, pages and mails opened, and the new log lines.
     /// </summary>
     public static class View
     {
-        static int logShown;
+        static int logShown, urlsShown;
+        static string webViewShown;
 
         public static void Print(TextWriter output)
         {
@@ -46,6 +47,19 @@ namespace Example
                 }
             }
             Panels.Print(output);
+
+            urlsShown = Math.Min(urlsShown, EngineHost.OpenedUrls.Count);
+            foreach (string url in EngineHost.OpenedUrls.Skip(urlsShown))
+            {
+                output.WriteLine("  opened: " + url);
+            }
+            urlsShown = EngineHost.OpenedUrls.Count;
+            string page = DallaVo.WebView.Url == null ? null : $"{DallaVo.WebView.Url} \"{DallaVo.WebView.Title}\" close: {DallaVo.WebView.CloseLabel}";
+            if (page != webViewShown && page != null)
+            {
+                output.WriteLine("  web view: " + page);
+            }
+            webViewShown = page;
 
             List<string> log = EngineHost.Log;
             logShown = Math.Min(logShown, log.Count);
@@ -117,6 +131,11 @@ namespace Example
                 int left = capacity - (int)Get(gun, "bulletsUsedInClip");
                 bool reloading = Get(gun, "currentState").Equals(Gun.State.Reloading);
                 shown.Add($"{clip.GunType} {new string('|', left)}{new string('.', capacity - left)} {left}/{capacity}" + (reloading ? " RELOADING" : ""));
+            }
+            if (controller.CurrentState == GameController.State.Playing)
+            {
+                float aim = ((Transform)Get(gun, "targettingObject")).eulerAngles.y;
+                shown.Add($"aim {(aim > 180 ? aim - 360 : aim):+0;-0;0} degrees");
             }
             int popups = EngineHost.FindAll<HeadshotFeedbackUiElement>().Count();
             if (popups > 0)

@@ -166,8 +166,15 @@ namespace Game.Tests
             Assert.Contains("SetCustomId " + userId, GameAnalyticsLines());
 
             string token = firebase.Single(line => line.StartsWith("GetTokenAsync ")).Substring("GetTokenAsync ".Length);
-            game.Manager<DebugManager>().SetOptionValue("Analytics Manager/Email Instance ID Token", "me@example.com");
-            Assert.Equal("mailto:me@example.com?subject=Firebase%20Instance%20ID%20Token&body=" + token, EngineHost.OpenedUrls.Last());
+            // The token comes back on a background task and is handed over through the execution manager.
+            string mail = "mailto:me@example.com?subject=Firebase%20Instance%20ID%20Token&body=" + token;
+            for (int tries = 0; tries < 200 && EngineHost.OpenedUrls.LastOrDefault() != mail; tries++)
+            {
+                System.Threading.Thread.Sleep(5);
+                EngineHost.Step();
+                game.Manager<DebugManager>().SetOptionValue("Analytics Manager/Email Instance ID Token", "me@example.com");
+            }
+            Assert.Equal(mail, EngineHost.OpenedUrls.Last());
         }
 
         [Fact]

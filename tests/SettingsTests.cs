@@ -62,9 +62,6 @@ namespace Game.Tests
             Assert.Equal("Road Warrior", Menu(game).nameText.text.Value);
             game.Do("press settingsCloseButton", "wait 1");
 
-            // A new process starts at full volume with haptics on.
-            AudioListener.volume = 1f;
-            HapticFeedback.enabled = true;
             game.Restart();
             game.Do("wait 1");
 

@@ -22,10 +22,11 @@ namespace Game.Tests
             Restart();
         }
 
-        /// <summary>A new launch on the same data folder.</summary>
+        /// <summary>A new launch on the same data folder: a new process, so haptics start on again.</summary>
         public void Restart()
         {
             EngineHost.Reset();
+            HapticFeedback.enabled = true;
             UnityEngine.Random.InitState(1);
             Program.Boot(DataFolder);
             EngineHost.Run(1f);

@@ -61,6 +61,7 @@ namespace UnityEngine
             OpenedUrls.Clear();
             Log.Clear();
             MousePosition = Vector3.zero;
+            AudioListener.volume = 1f;
             FrameCount = 0;
             PlayerPrefs.Load();
         }
