@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -16,7 +15,7 @@ namespace Example
     {
         public static void Print(TextWriter output)
         {
-            foreach (object panel in Shown())
+            foreach (UiManager.Panel panel in Shown())
             {
                 var texts = new List<string>();
                 var buttons = new List<string>();
@@ -32,7 +31,7 @@ namespace Example
                         texts.Add($"{node.Key}={value}");
                     }
                 }
-                Wrap(output, $"  panel {Get(panel, "SceneName") ?? panel.GetType().Name}:", texts);
+                Wrap(output, $"  panel {panel.SceneName}:", texts);
                 Wrap(output, "    buttons:", buttons);
             }
         }
@@ -56,7 +55,7 @@ namespace Example
         /// <summary>Presses a button or switch of a shown panel; false (and a message) when none has it.</summary>
         public static bool Press(string node)
         {
-            return Use<UiDataStorageNodeButton>("a button", node, "Press", node);
+            return Use<UiDataStorageNodeButton>("a button", node, () => Manager().Press(node));
         }
 
         /// <summary>
@@ -65,13 +64,13 @@ namespace Example
         /// </summary>
         public static bool Press(string node, int cell)
         {
-            foreach (object panel in Shown())
+            foreach (UiManager.Panel panel in Shown())
             {
                 UiDataStorageNode template = Nodes(panel).FirstOrDefault(pair => pair.Key == node).Value;
                 UiDataStorageNodeCell found = Nodes(panel).SelectMany(pair => Cells(pair.Value)).ElementAtOrDefault(cell);
                 if (template != null && found != null && found.Nodes.TryGetValue(template, out var button) && button is UiDataStorageNodeButton)
                 {
-                    if ((bool)Get(Manager(), "InputBlocked") || !((UiDataStorageNodeButton)button).Press())
+                    if (Manager().InputBlocked || !((UiDataStorageNodeButton)button).Press())
                     {
                         Console.WriteLine($"'{node}' {cell} did not respond (disabled or input blocked)");
                         return false;
@@ -97,10 +96,10 @@ namespace Example
         {
             if (Has<UiDataStorageNodeInputField>(node))
             {
-                return Use<UiDataStorageNodeInputField>("an input field", node, "TypeText", node, text);
+                return Use<UiDataStorageNodeInputField>("an input field", node, () => Manager().TypeText(node, text));
             }
-            object keyboard = EngineHost.FindAll<DallaVo.Utilities.KeyboardManager>(true).FirstOrDefault();
-            if (keyboard != null && (bool)Call(keyboard, "Type", text))
+            var keyboard = EngineHost.FindAll<DallaVo.Utilities.KeyboardManager>(true).FirstOrDefault();
+            if (keyboard != null && keyboard.Type(text))
             {
                 return true;
             }
@@ -113,14 +112,14 @@ namespace Example
             return Shown().SelectMany(Nodes).Any(pair => pair.Key == node && pair.Value is TNode);
         }
 
-        static bool Use<TNode>(string kind, string node, string method, params object[] arguments)
+        static bool Use<TNode>(string kind, string node, Func<bool> use)
         {
             if (!Has<TNode>(node))
             {
                 Console.WriteLine($"no open panel has {kind} '{node}'");
                 return false;
             }
-            if (!(bool)Call(Manager(), method, arguments))
+            if (!use())
             {
                 Console.WriteLine($"'{node}' did not respond (disabled or input blocked)");
                 return false;
@@ -128,33 +127,21 @@ namespace Example
             return true;
         }
 
-        static object Call(object target, string method, params object[] arguments)
-        {
-            return target.GetType().GetMethod(method, arguments.Select(argument => argument.GetType()).ToArray()).Invoke(target, arguments);
-        }
-
-        static object Manager()
+        static Template.TemplateUiManager Manager()
         {
             return EngineHost.FindAll<Template.TemplateUiManager>(true).FirstOrDefault();
         }
 
         /// <summary>The open panels that are shown, newest first.</summary>
-        static IEnumerable<object> Shown()
+        static IEnumerable<UiManager.Panel> Shown()
         {
-            object manager = Manager();
-            var open = manager == null ? null : Get(manager, "OpenPanels") as IEnumerable;
-            return open == null ? new object[0] : open.Cast<object>().Where(panel => (bool)Get(panel, "Visible")).Reverse().ToList();
+            var manager = Manager();
+            return manager == null ? new UiManager.Panel[0] : manager.OpenPanels.Where(panel => panel.Visible).Reverse().ToList();
         }
 
-        static IEnumerable<KeyValuePair<string, UiDataStorageNode>> Nodes(object panel)
+        static IEnumerable<KeyValuePair<string, UiDataStorageNode>> Nodes(UiManager.Panel panel)
         {
-            var data = Get(panel, "Data");
-            return data == null ? new KeyValuePair<string, UiDataStorageNode>[0] : (IEnumerable<KeyValuePair<string, UiDataStorageNode>>)Get(data, "Nodes");
-        }
-
-        static object Get(object owner, string property)
-        {
-            return owner.GetType().GetProperty(property)?.GetValue(owner);
+            return panel.Data == null ? new KeyValuePair<string, UiDataStorageNode>[0] : panel.Data.Nodes;
         }
     }
 }

@@ -36,11 +36,6 @@ namespace DallaVo
 
         private readonly Dictionary<string, KeyValuePair<object, PropertyInfo>> options = new Dictionary<string, KeyValuePair<object, PropertyInfo>>();
 
-        /// <summary>
-        /// Paths of the registered options.
-        /// </summary>
-        public IEnumerable<string> OptionPaths => options.Keys;
-
         protected override void OnInitialise()
         {
             base.OnInitialise();
@@ -67,20 +62,6 @@ namespace DallaVo
                     }
                 }
             }
-        }
-
-        public OptionFlag GetOptionFlags(string path)
-        {
-            return GetOption(path).Value.GetCustomAttribute<OptionAttribute>().Flags;
-        }
-
-        /// <summary>
-        /// Current value of the option, or null when it has no getter.
-        /// </summary>
-        public object GetOptionValue(string path)
-        {
-            var option = GetOption(path);
-            return option.Value.GetMethod == null ? null : option.Value.GetValue(option.Key);
         }
 
         /// <summary>

@@ -84,19 +84,9 @@ namespace DallaVo.Utilities.Adverts
         /// </summary>
         public bool GdprApplicable { get; set; } = true;
 
-        public bool AgeConfirmed { get; private set; }
         public bool AcceptedAds { get; private set; }
         public bool BannerHidden { get; private set; }
         public BannerPosition BannerPosition { get; private set; }
-        /// <summary>
-        /// A banner is on screen while one is loaded and not hidden.
-        /// </summary>
-        public bool BannerVisible => !BannerHidden && HasAdvert(AdType.Banner);
-
-        /// <summary>
-        /// One line per advert shown and per consent update, for the host to show.
-        /// </summary>
-        public List<string> Log { get; } = new List<string>();
 
         protected override void OnInitialise()
         {
@@ -208,8 +198,6 @@ namespace DallaVo.Utilities.Adverts
                 loaded.Remove(type);
             }
 
-            Log.Add("Display " + type + (placement != null ? " " + placement : ""));
-
             EngineHost.NextFrame(() => {
                 if (DisplayOutcome != AdvertServedStatus.Default)
                 {
@@ -248,9 +236,7 @@ namespace DallaVo.Utilities.Adverts
 
         public void UpdateConsent(bool ageConfirmed, bool acceptedAds)
         {
-            AgeConfirmed = ageConfirmed;
             AcceptedAds = acceptedAds;
-            Log.Add("UpdateConsent age=" + ageConfirmed + " ads=" + acceptedAds);
         }
     }
 }

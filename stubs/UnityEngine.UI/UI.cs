@@ -48,11 +48,5 @@ namespace UnityEngine.UI
             FitInParent,
             EnvelopeParent,
         }
-
-        [field: SerializeField]
-        public AspectMode aspectMode { get; set; }
-
-        [field: SerializeField]
-        public float aspectRatio { get; set; } = 1;
     }
 }

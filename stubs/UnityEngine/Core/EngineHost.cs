@@ -60,7 +60,6 @@ namespace UnityEngine
             Input.Reset();
             OpenedUrls.Clear();
             Log.Clear();
-            MousePosition = Vector3.zero;
             AudioListener.volume = 1f;
             FrameCount = 0;
             PlayerPrefs.Load();
@@ -132,8 +131,6 @@ namespace UnityEngine
 
         /// <summary>A Unity key name ("s", "escape", "up"...), down during the next frame only.</summary>
         public static void KeyDown(string keyName) => Input.pendingKeys.Add(keyName.ToLowerInvariant());
-
-        public static Vector3 MousePosition { get; set; }
 
         public static void ApplicationPause(bool paused) => SendToAll("OnApplicationPause", paused);
 

@@ -48,8 +48,6 @@ namespace UnityEngine
         private static HashSet<string> keys = new HashSet<string>();
         private static HashSet<int> buttons = new HashSet<int>();
 
-        public static Vector3 mousePosition => EngineHost.MousePosition;
-
         public static bool GetKey(KeyCode key) => keys.Contains(KeyName(key));
 
         public static bool GetKeyDown(KeyCode key) => keys.Contains(KeyName(key));

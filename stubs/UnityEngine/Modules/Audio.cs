@@ -70,11 +70,6 @@ namespace UnityEngine
             paused = true;
         }
 
-        public void UnPause()
-        {
-            paused = false;
-        }
-
         internal override void EngineUpdate()
         {
             if (!isPlaying)

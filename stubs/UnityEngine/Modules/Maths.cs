@@ -19,9 +19,7 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public float xMin => x;
         public float yMin => y;
-        public float xMax => x + width;
         public float yMax => y + height;
         public Vector2 center => new Vector2(x + width / 2, y + height / 2);
     }

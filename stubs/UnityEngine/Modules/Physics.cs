@@ -24,23 +24,6 @@ namespace UnityEngine
         /// -1 for an unknown name.
         /// </summary>
         public static int NameToLayer(string layerName) => Array.IndexOf(LayerNames, layerName);
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < LayerNames.Length ? LayerNames[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-
-            return mask;
-        }
     }
 
     public struct Ray
