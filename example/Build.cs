@@ -105,25 +105,13 @@ namespace Example
             return System.Convert.ChangeType(value, type);
         }
 
-        /// <summary>The serializable class instance held by a field, created first if the field is empty.</summary>
-        public static object Own(object target, string field)
-        {
-            object value = Get(target, field);
-            if (value == null)
-            {
-                value = Activator.CreateInstance(Field(target.GetType(), field).FieldType, true);
-                Set(target, field, value);
-            }
-            return value;
-        }
-
         /// <summary>Layer mask of the given project layers (GameEnums.Layer names).</summary>
         public static int Mask(params GameEnums.Layer[] layers)
         {
             int mask = 0;
             foreach (GameEnums.Layer layer in layers)
             {
-                mask |= 1 << LayerMask.NameToLayer(layer.ToString());
+                mask |= 1 << Layer(layer);
             }
             return mask;
         }
@@ -170,11 +158,6 @@ namespace Example
             return new AnimationCurve(keys);
         }
 
-        public static Renderer Renderer(string name, Transform parent, Vector3 localPosition = default)
-        {
-            return Make<Renderer>(name, parent, localPosition);
-        }
-
         /// <summary>A child with an AudioSource (a one second blank clip) and its AudioSourceController.</summary>
         public static AudioSourceController Audio(string name, Transform parent)
         {
@@ -191,10 +174,10 @@ namespace Example
         }
 
         /// <summary>A CanvasGroup plus the game's DisplayCanvasGroup fading it.</summary>
-        public static DisplayCanvasGroup Fader(GameObject go, float fadeSpeed = 4)
+        public static DisplayCanvasGroup Fader(GameObject go)
         {
             var group = go.AddComponent<CanvasGroup>();
-            return Fill(go.AddComponent<DisplayCanvasGroup>(), "canvasGroup", group, "fadeSpeed", fadeSpeed);
+            return Fill(go.AddComponent<DisplayCanvasGroup>(), "canvasGroup", group, "fadeSpeed", 4f);
         }
     }
 }

@@ -107,12 +107,12 @@ namespace Example
             return false;
         }
 
-        static bool Has<TNode>(string node)
+        static bool Has<TNode>(string node) where TNode : UiDataStorageNode
         {
-            return Shown().SelectMany(Nodes).Any(pair => pair.Key == node && pair.Value is TNode);
+            return Manager()?.FindNode<TNode>(node) != null;
         }
 
-        static bool Use<TNode>(string kind, string node, Func<bool> use)
+        static bool Use<TNode>(string kind, string node, Func<bool> use) where TNode : UiDataStorageNode
         {
             if (!Has<TNode>(node))
             {

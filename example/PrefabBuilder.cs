@@ -39,7 +39,7 @@ namespace Example
         {
             GameObject root = Child("Enemy_" + type, holder);
             Transform model = Child("Model", root.transform).transform;
-            Renderer body = Renderer("Body", model, new Vector3(0, 1, 0));
+            Renderer body = Make<Renderer>("Body", model, new Vector3(0, 1, 0));
             body.transform.localScale = new Vector3(1, 2, depth);
             var renderers = new List<Renderer> { body };
             var parts = new List<BodyPart>();
@@ -49,7 +49,7 @@ namespace Example
             {
                 GameObject part = Child(id.ToString(), model, new Vector3(0, 1, 0));
                 Box(part, new Vector3(1, 2, depth), GameEnums.Layer.Enemy);
-                Renderer look = Renderer(id + "Model", part.transform);
+                Renderer look = Make<Renderer>(id + "Model", part.transform);
                 renderers.Add(look);
                 parts.Add(Fill(part.AddComponent<BodyPart>(), "thisBodyPartId", id, "attachedPartObject", look.gameObject,
                     "linkedDetachableBodyPart", Detachable(id + "Detached", model, look.gameObject),
@@ -81,11 +81,11 @@ namespace Example
 
             foreach (string swarm in new[] { "movingToGetTargetInSightController", "movingToTargetController" })
             {
-                Fill(Own(enemy, swarm), "speedMultiplier", 1f, "swarmProximityRadius", 3f, "separationProximityRadius", 1.5f,
+                Fill(Get(enemy, swarm), "speedMultiplier", 1f, "swarmProximityRadius", 3f, "separationProximityRadius", 1.5f,
                     "alignmentWeight", 0.2f, "cohesionWeight", 0.1f, "separationWeight", 0.5f, "moveToTargetWeight", 1f, "correctPositionWeight", 0.5f);
             }
-            Set(Own(enemy, "movingToTargetController"), "maxSpeedMultiple", 2f);
-            Set(Own(enemy, "attackMovementController"), "speedMultiplier", 1f);
+            Set(Get(enemy, "movingToTargetController"), "maxSpeedMultiple", 2f);
+            Set(Get(enemy, "attackMovementController"), "speedMultiplier", 1f);
 
             EngineHost.RegisterPrefab("Prefabs/Enemy_" + type, root);
             return hitAreas;
@@ -113,7 +113,7 @@ namespace Example
             var trail = go.AddComponent<TrailRenderer>();
             trail.time = 0.3f;
             return Fill(go.AddComponent<Bullet>(), "maxTargetMovementSpeed", 5f, "trailRenderer", trail,
-                "rendererObject", Renderer("Model", go.transform).gameObject,
+                "rendererObject", Make<Renderer>("Model", go.transform).gameObject,
                 "raycastLayerMask", Mask(GameEnums.Layer.Enemy, GameEnums.Layer.Landscape),
                 "audioSourceController", Audio("HitAudio", go.transform), "audioControllerEndedLifeOnLandscape", Audio("LandscapeAudio", go.transform));
         }

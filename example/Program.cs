@@ -111,7 +111,7 @@ namespace Example
         static bool Weapon(string argument, TextWriter output)
         {
             WeaponSelectUi panel = EngineHost.FindAll<WeaponSelectUi>().FirstOrDefault();
-            int n = int.TryParse(argument, out int number) ? number : Enum.TryParse(argument, true, out Gun.GunType named) ? (int)named : -1;
+            int n = Enum.TryParse(argument, true, out Gun.GunType named) ? (int)named : -1;
             if (panel == null || !((CanvasGroup)Build.Get(panel, "canvasGroup")).interactable)
             {
                 output.WriteLine("the weapon select panel is not shown");

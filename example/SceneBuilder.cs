@@ -111,15 +111,9 @@ namespace Example
             var streak = Fill(streakObject.AddComponent<HeadshotStreakUi>(), "canvasGroup", streakGroup, "cachedAnimator", streakObject.AddComponent<Animator>(),
                 "triggerHeadshot", "Headshot", "triggerReset", "Reset");
 
-            // The weapon select panel: one button per gun type, button n calls WeaponSelected(n).
+            // The weapon select panel: the host's weapon command calls WeaponSelected(n) as its button n would.
             GameObject selectObject = Child("WeaponSelectUi", ui);
             var weaponSelectUi = Fill(selectObject.AddComponent<WeaponSelectUi>(), "canvasGroup", selectObject.AddComponent<CanvasGroup>());
-            foreach (Gun.GunType type in Enum.GetValues(typeof(Gun.GunType)))
-            {
-                GameObject button = Child("Button" + type, selectObject.transform);
-                button.AddComponent<Image>();
-                Label("Label", button.transform, type.ToString());
-            }
             var weaponSelector = Fill(Make<WeaponSelector>("WeaponSelector", controllerRoot), "weaponSelectUi", weaponSelectUi);
 
             GameObject remainingObject = Child("EnemiesRemainingUi", ui);
@@ -162,7 +156,7 @@ namespace Example
             body.localScale = new Vector3(1, 2, 1);
             Transform gunTransform = gunObject.transform;
             Transform aim = Child("Aim", gunTransform).transform;
-            Renderer aimLine = Renderer("AimLine", gunTransform, new Vector3(0, 0, 0.5f));
+            Renderer aimLine = Make<Renderer>("AimLine", gunTransform, new Vector3(0, 0, 0.5f));
             aimLine.material.SetColor("_Color", new Color(1, 0.2f, 0.2f, 1));
             Transform holder = NewRoot("Prefabs");
             Fill(gun, "gunClipUiController", clipUi, "gunFlash", flash, "bulletPrefab", PrefabBuilder.Bullet(holder), "totalBulletsToCache", 60,
@@ -217,7 +211,6 @@ namespace Example
             for (int i = 0; i < pieces.Length; i++)
             {
                 pieces[i] = Child("Environment" + i, environment);
-                Renderer("Ground", pieces[i].transform);
             }
             Fill(environment.gameObject.AddComponent<EnvironmentControl>(), "gameController", gameController, "environmentObjects", pieces,
                 "landscapeSpacing", 60f, "moveSpeed", 40f, "enemyControl", enemyControl);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Template;
 using UnityEngine;
 using Xunit;
@@ -13,25 +12,12 @@ namespace Game.Tests
     /// </summary>
     public class AdvertTests
     {
-        /// <summary>A live zombie reaches the kill zone; the game runs until the game over is handled.</summary>
-        static void LoseLevel(TestGame game)
-        {
-            Enemy enemy = EngineHost.FindAll<Enemy>().First(zombie => zombie.IsActiveAndAlive);
-            typeof(Enemy).GetMethod("EnterState", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(enemy, new object[] { Enemy.State.ReachedTarget });
-            game.Do("wait 1.5");
-        }
-
         /// <summary>The open panels as the host prints them, on one line.</summary>
         static string Screen()
         {
             var output = new StringWriter();
             Example.Panels.Print(output);
             return string.Join(" ", output.ToString().Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
-        }
-
-        static bool ExtraLifeAvailable(TestGame game)
-        {
-            return (bool)typeof(TemplateGameManager).GetProperty("ExtraLifeAvailable", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Find<GameManager>());
         }
 
         /// <summary>A level ends with NextTurn; true when it showed an interstitial (which resets the games since one).</summary>
@@ -48,7 +34,7 @@ namespace Game.Tests
             var game = new TestGame();
             game.StartLevel();
             int level = game.Controller.CurrentLevel;
-            LoseLevel(game);
+            game.LoseLevel();
             Assert.Contains("uiscene_continue: continueState=Continue menuSelector=NewRecord", Screen());
             Assert.Contains("score=1 highScore=1", Screen());
 
@@ -73,7 +59,7 @@ namespace Game.Tests
             experiments.AdvertBlockTime.Value = 0;
             experiments.InitialAdvertAfterGameCount.Value = 1;
             game.StartLevel();
-            LoseLevel(game);
+            game.LoseLevel();
             var manager = game.Find<GameManager>();
             Assert.Equal(1, manager.Score);
             Assert.Equal(1, manager.GameCountSinceAdvert);
@@ -91,14 +77,14 @@ namespace Game.Tests
         {
             var game = new TestGame();
             game.StartLevel();
-            LoseLevel(game);
+            game.LoseLevel();
             game.Do("press continueButton", "weapon 0", "wait 1");
-            LoseLevel(game);
+            game.LoseLevel();
             Assert.Null(game.Panel("uiscene_continue"));
             Assert.NotNull(game.Panel("uiscene_main_menu"));
 
             game.Do("press startButton", "weapon 0", "wait 1");
-            LoseLevel(game);
+            game.LoseLevel();
             Assert.NotNull(game.Panel("uiscene_continue"));
         }
 
@@ -141,8 +127,7 @@ namespace Game.Tests
         [Fact]
         public void TheRewardButtonPlaysARewardedAdvertAndAddsCoins()
         {
-            var game = new TestGame();
-            game.Do("wait 1", "press acceptButton", "wait 1");
+            var game = new TestGame().ToTheMenu();
             game.Restart();
             var store = game.Manager<TemplateStoreManager>();
             int logged = Firebase.Analytics.FirebaseAnalytics.Log.Count;
@@ -163,7 +148,7 @@ namespace Game.Tests
             var experiments = game.Manager<TemplateExperimentManager>();
             experiments.InitialExtraLifeAtGameCount.Value = 2;
             game.StartLevel();
-            LoseLevel(game);
+            game.LoseLevel();
             game.Do("press noThanksButton", "wait 0.1");
             Assert.Contains("extraLifeSelector=On", Screen());
 
@@ -173,18 +158,18 @@ namespace Game.Tests
             {
                 experiments.ExtraLifeAtGameCount.Value = i < 3 ? 0 : 3;
                 experiments.InitialExtraLifeAtGameCount.Value = i < 6 ? 2 : 0;
-                offers[i] = ExtraLifeAvailable(game);
+                offers[i] = game.GameManagerProperty<bool>("ExtraLifeAvailable");
                 game.Find<GameManager>().NextTurn(null);
             }
             Assert.Equal(new[] { true, false, false, true, false, false, false, true, false }, offers);
 
             // Game 11: offered, and once taken (a rewarded advert) not again in this game.
             experiments.ExtraLifeAtGameCount.Value = 11;
-            Assert.True(ExtraLifeAvailable(game));
+            Assert.True(game.GameManagerProperty<bool>("ExtraLifeAvailable"));
             int logged = Firebase.Analytics.FirebaseAnalytics.Log.Count;
             game.Do("press extraLifeButton", "wait 0.1");
             Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Log.Skip(logged), line => line.StartsWith("LogEvent AdvertServed AdType=VideoReward Reason=ExtraLife"));
-            Assert.False(ExtraLifeAvailable(game));
+            Assert.False(game.GameManagerProperty<bool>("ExtraLifeAvailable"));
             Assert.Contains("extraLifeSelector=Off", Screen());
         }
 

@@ -136,7 +136,7 @@ namespace Game.Tests
         public void WithdrawingConsentStopsDeliveryAndGivingItAgainResends()
         {
             var game = Launch();
-            game.Do("wait 1", "press acceptButton", "wait 1");
+            game.ToTheMenu();
             Firebase();
             GameAnalyticsLines();
 
@@ -156,7 +156,7 @@ namespace Game.Tests
         public void PlayerIdIsKeptAcrossLaunchesAndTheInstanceIdTokenCanBeEmailed()
         {
             var game = Launch();
-            game.Do("wait 1", "press acceptButton", "wait 1");
+            game.ToTheMenu();
             string userId = Firebase().Single(line => line.StartsWith("SetUserId ")).Substring("SetUserId ".Length);
             Assert.Equal(new[] { "SetCustomId " + userId, "Initialize" }, GameAnalyticsLines());
 

@@ -106,8 +106,12 @@ namespace Game.Tests
         [Fact]
         public void ConsentSurvivesARestart()
         {
+            // Not answered: asked again on the next launch.
             var game = new TestGame();
-            game.Do("wait 1", "press rejectButton", "press adsSwitch", "press closeButton", "wait 1");
+            game.Restart();
+            game.Do("wait 1");
+            Assert.NotNull(game.Panel("uiscene_gdpr"));
+            game.Do("press rejectButton", "press adsSwitch", "press closeButton", "wait 1");
 
             // Not everything accepted: not asked again, the banner shows, analytics is on as answered.
             game.Restart();
@@ -128,6 +132,7 @@ namespace Game.Tests
             game.Do("wait 1");
             Assert.Null(game.Panel("uiscene_gdpr"));
             Assert.Null(game.Panel("uiscene_gdpr_banner"));
+            Assert.NotNull(game.Panel("uiscene_main_menu"));
             Assert.True(game.Manager<AdvertManager>().AcceptedAds);
         }
     }

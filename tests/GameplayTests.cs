@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,8 +44,8 @@ namespace Game.Tests
         [Fact]
         public void ATapFiresOneBulletAndTheEmptiedClipReloads()
         {
-            var game = new TestGame();
-            game.Do("wait 1", "press acceptButton", "wait 1", "press startButton", "tap");
+            var game = new TestGame().ToTheMenu();
+            game.Do("press startButton", "tap");
             Gun gun = TheGun(game);
             var fired = new List<Bullet>();
             gun.OnFireBullet += fired.Add;
@@ -221,7 +220,7 @@ namespace Game.Tests
             Assert.Equal(State.GameOver, game.Controller.CurrentState);
             Assert.Equal("1", Get<Text>(game.Find<GameOverScreen>(), "levelText").text);
             var manager = game.Find<GameManager>();
-            Assert.Equal("Stopped", typeof(Template.TemplateGameManager).GetProperty("GameState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager).ToString());
+            Assert.Equal("Stopped", game.GameManagerProperty<object>("GameState").ToString());
             Assert.Equal(1, manager.Score);
             Assert.NotNull(game.Panel("uiscene_continue"));
 

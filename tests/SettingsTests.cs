@@ -4,7 +4,6 @@ using DallaVo;
 using DallaVo.LocalNotifications;
 using DallaVo.Utilities;
 using Firebase.Analytics;
-using Template;
 using UnityEngine;
 using Xunit;
 
@@ -12,25 +11,13 @@ namespace Game.Tests
 {
     public class SettingsTests
     {
-        static UiDataPanelMainMenu Menu(TestGame game)
-        {
-            return (UiDataPanelMainMenu)game.Panel("uiscene_main_menu").Data;
-        }
-
-        static TestGame AtTheMenu()
-        {
-            var game = new TestGame();
-            game.Do("wait 1", "press acceptButton", "wait 1");
-            return game;
-        }
-
         [Fact]
         public void SettingsPauseTheGameAndClosingThemUnpausesIt()
         {
-            var game = AtTheMenu();
+            var game = new TestGame().ToTheMenu();
 
             game.Do("press settingsButton", "wait 1");
-            Assert.True(Menu(game).settingsMenuSelector.CurrentBooleanState);
+            Assert.True(game.Menu.settingsMenuSelector.CurrentBooleanState);
             Assert.Equal(0f, Time.timeScale);
 
             // An application pause and resume while the settings are open leaves the game paused.
@@ -38,19 +25,19 @@ namespace Game.Tests
             Assert.Equal(0f, Time.timeScale);
 
             game.Do("press settingsCloseButton", "wait 1");
-            Assert.False(Menu(game).settingsMenuSelector.CurrentBooleanState);
+            Assert.False(game.Menu.settingsMenuSelector.CurrentBooleanState);
             Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]
         public void SettingsAndTheNameAreAppliedSavedAndShownAgainAfterARestart()
         {
-            var game = AtTheMenu();
+            var game = new TestGame().ToTheMenu();
             game.Do("press settingsButton", "wait 1");
 
             Assert.True(game.Do("press soundButton"));
             Assert.Equal(0f, AudioListener.volume);
-            Assert.False(Menu(game).soundEnabledSelector.CurrentBooleanState);
+            Assert.False(game.Menu.soundEnabledSelector.CurrentBooleanState);
             Assert.False(game.Do("press musicButton"));
 
             Assert.True(game.Do("press hapticButton"));
@@ -59,7 +46,7 @@ namespace Game.Tests
             game.Do("press nameButton");
             Assert.Equal("", game.Manager<KeyboardManager>().Text);
             Assert.True(game.Do("type name Road Warrior"));
-            Assert.Equal("Road Warrior", Menu(game).nameText.text.Value);
+            Assert.Equal("Road Warrior", game.Menu.nameText.text.Value);
             game.Do("press settingsCloseButton", "wait 1");
 
             game.Restart();
@@ -68,7 +55,7 @@ namespace Game.Tests
             Assert.Null(game.Panel("uiscene_gdpr"));
             Assert.Equal(0f, AudioListener.volume);
             Assert.False(HapticFeedback.enabled);
-            var menu = Menu(game);
+            var menu = game.Menu;
             Assert.False(menu.soundEnabledSelector.CurrentBooleanState);
             Assert.False(menu.musicButton.pressEnabled.Value);
             Assert.False(menu.hapticEnabledSelector.CurrentBooleanState);
@@ -85,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTheGameClockResumeRestartsItAndAnalyticsLogsThePause()
         {
-            var game = AtTheMenu();
+            var game = new TestGame().ToTheMenu();
             int logged = FirebaseAnalytics.Log.Count;
             game.Do("wait 1", "pause");
             Assert.Contains(FirebaseAnalytics.Log.Skip(logged), line => line.StartsWith("LogEvent Paused TimeInMenu="));
@@ -115,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void NotificationsAreScheduledOnPauseAfterARecordAndCancelledOnResume()
         {
-            var game = AtTheMenu();
+            var game = new TestGame().ToTheMenu();
             var notifications = game.Manager<LocalNotificationManager>();
 
             // The launch menu is no record state: nothing is scheduled.
@@ -129,10 +116,7 @@ namespace Game.Tests
             game.Restart();
             notifications = game.Manager<LocalNotificationManager>();
             game.StartLevel();
-            for (int i = 0; i < 30 && game.Panel("uiscene_continue") == null; i++)
-            {
-                game.Do("wait 1");
-            }
+            game.LoseLevel();
             game.Do("press noThanksButton", "wait 1");
             Assert.NotNull(game.Panel("uiscene_main_menu"));
 

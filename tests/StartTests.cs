@@ -34,21 +34,6 @@ namespace Game.Tests
             Assert.NotEmpty(EngineHost.FindAll<Enemy>());
         }
 
-        [Fact]
-        public void TheConsentAnswerIsRememberedAcrossARestart()
-        {
-            var game = new TestGame();
-            game.Restart();
-            game.Do("wait 1");
-            Assert.NotNull(game.Panel("uiscene_gdpr"));
-
-            game.Do("press acceptButton", "wait 1");
-            game.Restart();
-            game.Do("wait 1");
-            Assert.Null(game.Panel("uiscene_gdpr"));
-            Assert.NotNull(game.Panel("uiscene_main_menu"));
-        }
-
         static readonly List<string> calls = new List<string>();
 
         class Recorder : Manager

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using DallaVo.Ui;
 using DallaVo.Utilities.Adverts;
 using Template;
@@ -14,22 +13,10 @@ namespace Game.Tests
         /// <summary>Consent given on the first launch, then a second launch (adverts are requested at launch) at the main menu.</summary>
         static TestGame Launch()
         {
-            var game = new TestGame();
-            game.Do("wait 1", "press acceptButton", "wait 1");
+            var game = new TestGame().ToTheMenu();
             game.Restart();
             game.Do("wait 1");
             return game;
-        }
-
-        static UiDataPanelMainMenu Menu(TestGame game)
-        {
-            return (UiDataPanelMainMenu)game.Panel("uiscene_main_menu").Data;
-        }
-
-        static bool NoAdsMode(TestGame game)
-        {
-            var property = typeof(BaseTemplateGameManager).GetProperty("NoAdsMode", BindingFlags.NonPublic | BindingFlags.Instance);
-            return (bool)property.GetValue(game.Find<GameManager>());
         }
 
         [Fact]
@@ -39,8 +26,8 @@ namespace Game.Tests
             var store = game.Manager<TemplateStoreManager>();
             game.Do("press rewardButton", "wait 1", "press rewardButton", "wait 1");
             Assert.Equal(2 * store.RewardCurrency, store.Currency);
-            Assert.Equal(4, Menu(game).storeBasicBadgeText.Number);
-            Assert.Equal(UiDataStorageNodeBounce.Animation.Level1, Menu(game).storeBasicBounce.animation.Value);
+            Assert.Equal(4, game.Menu.storeBasicBadgeText.Number);
+            Assert.Equal(UiDataStorageNodeBounce.Animation.Level1, game.Menu.storeBasicBounce.animation.Value);
 
             int logged = Firebase.Analytics.FirebaseAnalytics.Log.Count;
             game.Do("press storeBasicButton", "wait 1");
@@ -56,8 +43,8 @@ namespace Game.Tests
 
             game.Do("press backButton", "wait 1");
             Assert.Null(game.Panel("uiscene_store"));
-            Assert.Equal(0, Menu(game).currency.Number);
-            Assert.False(Menu(game).storeBasicButtonBadgeSelector.CurrentBooleanState);
+            Assert.Equal(0, game.Menu.currency.Number);
+            Assert.False(game.Menu.storeBasicButtonBadgeSelector.CurrentBooleanState);
         }
 
         [Fact]
@@ -91,7 +78,7 @@ namespace Game.Tests
             var game = Launch();
             var store = game.Manager<TemplateStoreManager>();
             store.AwardCurrency(50);
-            Assert.False(Menu(game).storeBasicButtonBadgeSelector.CurrentBooleanState);
+            Assert.False(game.Menu.storeBasicButtonBadgeSelector.CurrentBooleanState);
 
             game.Do("press storeBasicButton", "wait 1");
             Assert.False(game.Do("press purchaseButton"));
@@ -119,7 +106,7 @@ namespace Game.Tests
             game.Do("wait 1");
             store = game.Manager<TemplateStoreManager>();
             Assert.Equal(50, store.Currency);
-            Assert.Equal(50, Menu(game).currency.Number);
+            Assert.Equal(50, game.Menu.currency.Number);
             Assert.True(store.ProductMap[Class.Premium][0].Purchased);
             Assert.Equal("premium_neon", store.GetSelectedProduct(Class.Premium).Id);
             Assert.False(store.ProductMap[Class.Premium][1].Purchased);
@@ -137,19 +124,19 @@ namespace Game.Tests
             Assert.True(gameManager.Busy);
             game.Do("wait 0.1");
             Assert.False(gameManager.Busy);
-            Assert.False(NoAdsMode(game));
+            Assert.False(game.GameManagerProperty<bool>("NoAdsMode"));
             Assert.Equal(bannerHidden, adverts.BannerHidden);
 
             game.Manager<TemplateIapManager>().ApprovePurchases = true;
             game.Do("press noAdsButton", "wait 0.1");
             Assert.False(gameManager.Busy);
-            Assert.True(NoAdsMode(game));
+            Assert.True(game.GameManagerProperty<bool>("NoAdsMode"));
             Assert.True(adverts.BannerHidden);
 
             game.Restart();
             game.Do("wait 1");
-            Assert.True(NoAdsMode(game));
-            Assert.False(Menu(game).noAdsButton.Enabled);
+            Assert.True(game.GameManagerProperty<bool>("NoAdsMode"));
+            Assert.False(game.Menu.noAdsButton.Enabled);
         }
     }
 }

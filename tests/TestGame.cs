@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DallaVo;
 using Example;
+using Template;
 using UnityEngine;
 
 namespace Game.Tests
@@ -12,12 +14,10 @@ namespace Game.Tests
     /// </summary>
     public sealed class TestGame
     {
-        public readonly string DataFolder;
-        public readonly StringWriter Output = new StringWriter();
+        public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        public TestGame(string dataFolder = null)
+        public TestGame()
         {
-            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataFolder);
             Restart();
         }
@@ -39,7 +39,7 @@ namespace Game.Tests
             foreach (string command in commands)
             {
                 int before = EngineHost.FrameCount;
-                Program.Command(command, Output);
+                Program.Command(command, TextWriter.Null);
                 taken &= EngineHost.FrameCount != before;
             }
             return taken;
@@ -60,15 +60,41 @@ namespace Game.Tests
             get { return Find<GameController>(); }
         }
 
-        /// <summary>Accepts consent on a first launch, presses Start and picks the weapon: a level is running.</summary>
-        public void StartLevel(int weapon = 0)
+        /// <summary>Waits for the launch and accepts consent if it is asked (a first launch): the main menu is open.</summary>
+        public TestGame ToTheMenu()
         {
             Do("wait 1");
             if (Panel("uiscene_gdpr") != null)
             {
                 Do("press acceptButton", "wait 1");
             }
+            return this;
+        }
+
+        /// <summary>Accepts consent on a first launch, presses Start and picks the weapon: a level is running.</summary>
+        public void StartLevel(int weapon = 0)
+        {
+            ToTheMenu();
             Do("press startButton", "weapon " + weapon, "wait 1");
+        }
+
+        /// <summary>A live zombie reaches the kill zone; the game runs until the game over is handled.</summary>
+        public void LoseLevel()
+        {
+            Enemy enemy = EngineHost.FindAll<Enemy>().First(zombie => zombie.IsActiveAndAlive);
+            typeof(Enemy).GetMethod("EnterState", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(enemy, new object[] { Enemy.State.ReachedTarget });
+            Do("wait 1.5");
+        }
+
+        /// <summary>A protected property of the game manager (its template's state).</summary>
+        public T GameManagerProperty<T>(string name)
+        {
+            return (T)typeof(GameManager).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Find<GameManager>());
+        }
+
+        public UiDataPanelMainMenu Menu
+        {
+            get { return (UiDataPanelMainMenu)Panel("uiscene_main_menu").Data; }
         }
 
         /// <summary>The open panel of that ui scene, or null.</summary>

@@ -52,9 +52,6 @@ namespace DallaVo
         public DefaultAsynchronousOperation(Action<T> completionAction)
         {
             this.completionAction = completionAction;
-            failedAction = null;
-            cancelAction = null;
-            exceptionAction = null;
         }
 
         public void OnComplete(T result)

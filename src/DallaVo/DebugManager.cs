@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 
 namespace DallaVo
 {
     /// <summary>
-    /// Holds the debug options: properties marked with [DebugManager.Option] on the managers (found when this
-    /// manager initialises) or on any object passed to RegisterOptions. An option is read and set by its path.
+    /// Holds the debug options: properties marked with [DebugManager.Option] on the managers, found when this
+    /// manager initialises. An option is set by its path.
     /// </summary>
     public class DebugManager : Manager
     {
@@ -27,11 +26,9 @@ namespace DallaVo
             public OptionAttribute(string path, OptionFlag flags = 0)
             {
                 Path = path;
-                Flags = flags;
             }
 
             public string Path { get; }
-            public OptionFlag Flags { get; }
         }
 
         private readonly Dictionary<string, KeyValuePair<object, PropertyInfo>> options = new Dictionary<string, KeyValuePair<object, PropertyInfo>>();
@@ -49,7 +46,7 @@ namespace DallaVo
         /// <summary>
         /// Registers every option property of the target (public or not, inherited ones too).
         /// </summary>
-        public void RegisterOptions(object target)
+        private void RegisterOptions(object target)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
@@ -64,29 +61,14 @@ namespace DallaVo
             }
         }
 
-        /// <summary>
-        /// Sets the option, converting the value (text included) to the property's type.
-        /// </summary>
         public void SetOptionValue(string path, object value)
-        {
-            var option = GetOption(path);
-            var type = option.Value.PropertyType;
-            if (value != null && !type.IsInstanceOfType(value))
-            {
-                value = type.IsEnum ? Enum.Parse(type, value.ToString()) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-            }
-
-            option.Value.SetValue(option.Key, value);
-        }
-
-        private KeyValuePair<object, PropertyInfo> GetOption(string path)
         {
             if (!options.TryGetValue(path, out var option))
             {
                 throw new ArgumentException($"No debug option '{path}'.", nameof(path));
             }
 
-            return option;
+            option.Value.SetValue(option.Key, value);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace DallaVo
 
             foreach (var manager in gameObject.GetComponentsInChildren<Manager>(true))
             {
-                if (manager.gameObject == gameObject && !managers.Contains(manager))
+                if (manager.gameObject == gameObject)
                 {
                     managers.Add(manager);
                 }

@@ -26,8 +26,7 @@ namespace DallaVo
 
         void IManagedObject.Attach(Manager owner)
         {
-            Manager = (TManager)owner;
-            OnInitialise(Manager);
+            OnInitialise((TManager)owner);
         }
 
         void IManagedObject.Detach()

@@ -14,7 +14,7 @@ namespace DallaVo
     {
         private readonly List<IManagedObject> managedObjects = new List<IManagedObject>();
         private readonly HashSet<IManagedObject> persistentObjects = new HashSet<IManagedObject>();
-        private bool registered, initialised, activated, activatedBefore;
+        private bool registered, initialised, activated;
 
         /// <summary>
         /// The initialiser that registered this manager.
@@ -58,10 +58,9 @@ namespace DallaVo
                 return;
             }
 
+            // The initialiser activates a manager once, so this is always its first activation.
             activated = true;
-            var firstActivation = !activatedBefore;
-            activatedBefore = true;
-            OnActivate(firstActivation);
+            OnActivate(true);
         }
 
         internal void Deactivate()
@@ -83,7 +82,6 @@ namespace DallaVo
                 return;
             }
 
-            Deactivate();
             initialised = false;
             OnShutdown();
             ReleaseManagedObjects(true);

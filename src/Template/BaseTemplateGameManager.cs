@@ -3,7 +3,6 @@ using DallaVo;
 using DallaVo.AssetManagement;
 using DallaVo.SceneManager;
 using DallaVo.Utilities.Adverts;
-using UnityEngine;
 
 namespace Template
 {
@@ -26,11 +25,6 @@ namespace Template
             Access,
         }
 
-        /// <summary>
-        /// PlayerPrefs key the IAP manager sets when the no-ads product is bought.
-        /// </summary>
-        private const string NoAdsPurchaseKey = "no_ads_purchase_key";
-
         protected TemplateInitialiser TemplateInitialiser => (TemplateInitialiser)Initialiser;
         public AdvertManager AdvertManager => Initialiser.GetManager<AdvertManager>();
         public TemplateAnalyticsManager AnalyticsManager => Initialiser.GetManager<TemplateAnalyticsManager>();
@@ -44,7 +38,7 @@ namespace Template
         /// </summary>
         public bool GdprApplicable => AdvertManager.GdprApplicable;
 
-        protected bool NoAdsMode => PlayerPrefs.GetInt(NoAdsPurchaseKey, 0) != 0;
+        protected bool NoAdsMode => IapManager.NoAdsPurchased;
         protected bool AdsDisabledMode => ExperimentManager.AdsDisabled.Value;
         protected bool AdsBannersDisabledMode => ExperimentManager.AdsBannersDisabled.Value;
 

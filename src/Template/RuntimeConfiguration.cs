@@ -39,7 +39,7 @@ namespace Template
         /// <summary>
         /// Name of the scene the initialiser loads for the game.
         /// </summary>
-        public string gameScene = "GameScene";
+        public string gameScene;
         public string googleLeaderboardId;
         public BannerSetting launchBannerSetting;
         public BannerSetting menuBannerSetting;

@@ -199,9 +199,15 @@ namespace DallaVo.Utilities.Adverts
             }
 
             EngineHost.NextFrame(() => {
-                if (DisplayOutcome != AdvertServedStatus.Default)
+                if (DisplayOutcome == AdvertServedStatus.Cancelled)
                 {
-                    if (DisplayOutcome == AdvertServedStatus.Cancelled) cancelledAction?.Invoke(); else failedAction?.Invoke("no fill");
+                    cancelledAction?.Invoke();
+                    return;
+                }
+
+                if (DisplayOutcome == AdvertServedStatus.Error)
+                {
+                    failedAction?.Invoke("no fill");
                     return;
                 }
 

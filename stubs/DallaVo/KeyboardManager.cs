@@ -8,7 +8,7 @@ namespace DallaVo.Utilities
         private Action<string> completionAction;
 
         /// <summary>
-        /// The text the keyboard opened with.
+        /// The keyboard's text: what it opened with, then what was typed.
         /// </summary>
         public string Text { get; private set; }
 

@@ -17,12 +17,7 @@ namespace GameAnalyticsSDK
 
     public enum GAErrorSeverity
     {
-        Undefined = 0,
         Debug = 1,
-        Info = 2,
-        Warning = 3,
-        Error = 4,
-        Critical = 5,
     }
 
     public static class GameAnalytics

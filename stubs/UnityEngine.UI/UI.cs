@@ -7,13 +7,10 @@ namespace UnityEngine.UI
         [SerializeField]
         private Material assignedMaterial;
 
-        [field: SerializeField]
-        public Color color { get; set; } = new Color(1, 1, 1, 1);
-
         /// <summary>
         /// The assigned material, or this graphic's default one until one is assigned.
         /// </summary>
-        public virtual Material material
+        public Material material
         {
             get => assignedMaterial ?? (assignedMaterial = new Material());
             set => assignedMaterial = value;
@@ -23,13 +20,7 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         [field: SerializeField]
-        public virtual string text { get; set; } = "";
-
-        [field: SerializeField]
-        public Font font { get; set; }
-
-        [field: SerializeField]
-        public int fontSize { get; set; } = 14;
+        public string text { get; set; } = "";
     }
 
     public class Image : Graphic
@@ -43,10 +34,6 @@ namespace UnityEngine.UI
         public enum AspectMode
         {
             None,
-            WidthControlsHeight,
-            HeightControlsWidth,
-            FitInParent,
-            EnvelopeParent,
         }
     }
 }

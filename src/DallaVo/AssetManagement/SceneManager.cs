@@ -18,48 +18,24 @@ namespace DallaVo.AssetManagement
         }
 
         /// <summary>
-        /// Loads the scene next to those already loaded. The completion action gets the scene, or null when no scene
-        /// of that name exists. A load cancelled before it finishes unloads the scene and does not complete.
+        /// Loads the scene next to those already loaded (a scene the engine has no layout for loads empty); the
+        /// completion action gets it. A load cancelled before it finishes unloads the scene and does not complete.
         /// </summary>
         public ISceneLoadHandle LoadSceneAdditive(string sceneName, Action<IScene> completionAction, object state)
         {
             var handle = new SceneLoadHandle();
-            var operation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-            if (operation == null)
+            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive).completed += unused =>
             {
-                handle.finished = true;
-                completionAction?.Invoke(null);
-                return handle;
-            }
-
-            Action<AsyncOperation> loaded = unused =>
-            {
-                if (handle.finished)
-                {
-                    return;
-                }
-
                 handle.finished = true;
                 var scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName);
-                var found = !string.IsNullOrEmpty(scene.name);
                 if (handle.cancelled)
                 {
-                    if (found)
-                    {
-                        UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
-                    }
-
+                    UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
                     return;
                 }
 
-                completionAction?.Invoke(found ? new LoadedScene(scene) : null);
+                completionAction?.Invoke(new LoadedScene(scene));
             };
-
-            operation.completed += loaded;
-            if (operation.isDone)
-            {
-                loaded(operation);
-            }
 
             return handle;
         }

@@ -3,23 +3,13 @@ using UnityEngine;
 namespace DallaVo.Error
 {
     /// <summary>
-    /// Error with a log category and a message; creating one writes it to the engine log.
+    /// An error whose creation writes its log category and message to the engine log.
     /// </summary>
     public class LogError : IError
     {
         public LogError(string category, string message)
         {
-            Category = category;
-            Message = message;
-            EngineHost.Log.Add(ToString());
-        }
-
-        public string Category { get; }
-        public string Message { get; }
-
-        public override string ToString()
-        {
-            return $"Error [{Category}] {Message}";
+            EngineHost.Log.Add($"Error [{category}] {message}");
         }
     }
 }

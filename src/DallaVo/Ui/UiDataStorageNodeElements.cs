@@ -46,7 +46,7 @@ namespace DallaVo.Ui
     }
 
     /// <summary>
-    /// Placement of an element; no layout is written, so an element that follows no other sits at
+    /// Placement of an element; no layout is written, so every element, following another or not, sits at
     /// the empty rectangle.
     /// </summary>
     [Serializable]
@@ -57,18 +57,14 @@ namespace DallaVo.Ui
             Rectangle,
         }
 
-        public UiDataStorageNodeTransform Followed { get; private set; }
-
-        public Rect FirstInstanceRectangle => Followed != null ? Followed.FirstInstanceRectangle : default(Rect);
+        public Rect FirstInstanceRectangle => default(Rect);
 
         public void FollowOtherElement(UiDataStorageNodeTransform other, FollowMode mode)
         {
-            Followed = other;
         }
 
         public void UnfollowOtherElement()
         {
-            Followed = null;
         }
     }
 

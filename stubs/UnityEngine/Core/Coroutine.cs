@@ -7,8 +7,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// A running IEnumerator. It runs at once to its first yield, then resumes after the Updates of a later frame:
-    /// null waits a frame, WaitForSeconds scaled time, an AsyncOperation until done, a Coroutine until it ends,
-    /// and a nested IEnumerator runs inside it.
+    /// null waits a frame, WaitForSeconds scaled time, an AsyncOperation until done, and a nested IEnumerator runs
+    /// inside it.
     /// </summary>
     public sealed class Coroutine
     {
@@ -78,8 +78,6 @@ namespace UnityEngine
                         return Time.timeValue >= resumeTime - 1e-5;
                     case AsyncOperation operation:
                         return operation.isDone;
-                    case Coroutine other:
-                        return other.done;
                     default:
                         return true;
                 }

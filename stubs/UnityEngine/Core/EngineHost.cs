@@ -18,7 +18,6 @@ namespace UnityEngine
         internal static int screenWidth = 1080;
         internal static int screenHeight = 1920;
         internal static string dataFolder;
-        private static string resourcesFolder;
         /// <summary>Live components other than Transforms, in creation order.</summary>
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<GameObject> roots = new List<GameObject>();
@@ -36,11 +35,7 @@ namespace UnityEngine
             PlayerPrefs.Load();
         }
 
-        public static string ResourcesFolder
-        {
-            get => resourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources");
-            set => resourcesFolder = value;
-        }
+        public static string ResourcesFolder => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>Destroys every object (without calling scripts) and clears all engine state.</summary>
         public static void Reset()
@@ -227,43 +222,22 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys at once: OnDisable and OnDestroy (when runScripts), then the object counts as null.</summary>
-        internal static void Destroy(Object obj, bool runScripts)
+        internal static void Destroy(GameObject go, bool runScripts)
         {
-            if (obj is null || obj.destroyed)
+            if (go is null || go.destroyed)
             {
                 return;
             }
-            if (obj is Transform)
+            var parent = go.transformValue.parentT;
+            DestroyTree(go, runScripts);
+            if (parent is null)
             {
-                Log.Add($"Destroying the Transform of {obj.name} is not allowed.");
-                return;
+                roots.Remove(go);
             }
-            if (obj is GameObject go)
+            else
             {
-                var parent = go.transformValue.parentT;
-                DestroyTree(go, runScripts);
-                if (parent is null)
-                {
-                    roots.Remove(go);
-                }
-                else
-                {
-                    parent.children.Remove(go.transformValue);
-                }
-                return;
+                parent.children.Remove(go.transformValue);
             }
-            if (obj is Component component)
-            {
-                DestroyComponent(component, runScripts);
-                component.go.components.Remove(component);
-                return;
-            }
-            if (runScripts && obj is ScriptableObject)
-            {
-                Call(obj, "OnDisable");
-                Call(obj, "OnDestroy");
-            }
-            obj.destroyed = true;
         }
 
         private static void DestroyTree(GameObject go, bool runScripts)

@@ -44,8 +44,6 @@ namespace UnityEngine
 
         public bool activeSelf => activeSelfValue;
 
-        public bool activeInHierarchy => activeH;
-
         public void SetActive(bool value)
         {
             if (activeSelfValue != value && !destroyed)

@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Object
     {
         private static int lastInstanceId;
-        private int instanceId = ++lastInstanceId;
+        private readonly int instanceId = ++lastInstanceId;
         private string objectName = "";
         internal bool destroyed;
 
@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Serializer.Instantiate(original, parent);
 
-        public static void Destroy(Object obj) => EngineHost.Destroy(obj, true);
+        public static void Destroy(GameObject obj) => EngineHost.Destroy(obj, true);
 
         public static implicit operator bool(Object exists) => !IsNull(exists);
 
@@ -40,14 +40,6 @@ namespace UnityEngine
         public override string ToString() => $"{name} ({GetType().Name})";
 
         private static bool IsNull(Object obj) => obj is null || obj.destroyed;
-
-        /// <summary>A field-by-field copy with its own instance id (Instantiate of a plain asset).</summary>
-        internal Object CloneFields()
-        {
-            var copy = (Object)MemberwiseClone();
-            copy.instanceId = ++lastInstanceId;
-            return copy;
-        }
     }
 
     public abstract class PropertyAttribute : Attribute
@@ -67,13 +59,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 }

@@ -19,8 +19,6 @@ namespace UnityEngine.SceneManagement
             this.data = data;
         }
 
-        public string name => data?.name;
-
         public bool IsValid() => data is not null && SceneManager.scenes.Contains(data);
 
         public GameObject[] GetRootGameObjects()

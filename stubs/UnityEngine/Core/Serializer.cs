@@ -159,7 +159,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Object.Instantiate. A GameObject or component clones its whole hierarchy: same component types, copied
-        /// fields with references into the hierarchy remapped to the clone, then Awake/OnEnable if active.
+        /// fields with references into the hierarchy remapped to the clone, then Awake/OnEnable if active. Any other
+        /// object (an asset) is a new instance of its class with the copied fields.
         /// </summary>
         internal static T Instantiate<T>(T original, Transform parent) where T : Object
         {
@@ -192,7 +193,7 @@ namespace UnityEngine
                 EngineHost.Refresh(root);
                 return (T)map[original];
             }
-            var clone = original is ScriptableObject ? (Object)New(original.GetType()) : original.CloneFields();
+            var clone = (Object)New(original.GetType());
             map[original] = clone;
             CopyFields(original, clone, map, 0);
             clone.name = original.name + "(Clone)";
@@ -306,9 +307,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Reads an asset (cached under path before its fields are read, so references may loop) from a JSON
-        /// object of field name to value. Enums are names; Vector2/3, Color... objects {"x": ...}; an
-        /// AnimationCurve {"keys": [{"time": 0, "value": 1}]}; an Object reference is a resource path, loaded
-        /// likewise; "$type" (simple or full class name) picks a derived class.
+        /// object of field name to value. Enums are names; Vector2/3, Color... objects {"x": ...}; an Object
+        /// reference is a resource path, loaded likewise; "$type" (simple or full class name) picks a derived class.
         /// </summary>
         internal static Object LoadAsset(string path, JObject json, Type type)
         {
@@ -355,7 +355,7 @@ namespace UnityEngine
             }
             if (type.IsEnum)
             {
-                return token.Type == JTokenType.String ? Enum.Parse(type, (string)token, true) : Enum.ToObject(type, (long)token);
+                return Enum.Parse(type, (string)token, true);
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
@@ -390,10 +390,7 @@ namespace UnityEngine
             return token.ToObject(type);
         }
 
-        /// <summary>
-        /// Sets each JSON property on the field of that name (any visibility; also m_name, _name or an auto-property's
-        /// backing field) or on a settable property.
-        /// </summary>
+        /// <summary>Sets each JSON property on the field of that name (any visibility, declared on the type or a base).</summary>
         private static void Populate(object target, JObject json)
         {
             foreach (var property in json.Properties())
@@ -409,20 +406,10 @@ namespace UnityEngine
         {
             for (var declaring = target.GetType(); declaring is not null; declaring = declaring.BaseType)
             {
-                foreach (var field in declaring.GetFields(Declared))
+                var field = declaring.GetField(name, Declared);
+                if (field is not null)
                 {
-                    var fieldName = field.Name.ToLowerInvariant();
-                    var wanted = name.ToLowerInvariant();
-                    if (fieldName == wanted || fieldName == "m_" + wanted || fieldName == "_" + wanted || fieldName == $"<{wanted}>k__backingfield")
-                    {
-                        field.SetValue(target, Read(token, field.FieldType));
-                        return true;
-                    }
-                }
-                var setter = declaring.GetProperty(name, Declared | BindingFlags.IgnoreCase);
-                if (setter?.SetMethod is not null && setter.GetIndexParameters().Length == 0)
-                {
-                    setter.SetValue(target, Read(token, setter.PropertyType));
+                    field.SetValue(target, Read(token, field.FieldType));
                     return true;
                 }
             }

@@ -180,7 +180,7 @@ namespace UnityEngine
 
     /// <summary>
     /// A prefab the host registered under the path, else the asset in ResourcesFolder/&lt;path&gt;.json
-    /// (see Serializer.Read for the format). Loaded assets are cached by path; unknown paths give null.
+    /// (see Serializer.LoadAsset for the format). Loaded assets are cached by path; unknown paths give null.
     /// </summary>
     public static class Resources
     {

@@ -16,13 +16,11 @@ namespace UnityEngine
         /// </summary>
         public HashSet<string> Triggers { get; } = new HashSet<string>();
 
-        public string LastTrigger { get; private set; }
         public string LastState { get; private set; }
 
         public void SetTrigger(string name)
         {
             Triggers.Add(name);
-            LastTrigger = name;
         }
 
         public void ResetTrigger(string name)
@@ -46,14 +44,13 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal AnimationState(string name, AnimationClip clip)
+        private readonly AnimationClip clip;
+
+        internal AnimationState(AnimationClip clip)
         {
-            this.name = name;
             this.clip = clip;
         }
 
-        public string name { get; }
-        public AnimationClip clip { get; }
         public float length => clip.length;
 
         /// <summary>
@@ -101,7 +98,7 @@ namespace UnityEngine
             {
                 if (!States.TryGetValue(name, out AnimationState state) && clip != null && clip.name == name)
                 {
-                    state = new AnimationState(name, clip);
+                    state = new AnimationState(clip);
                     states.Add(name, state);
                 }
 
@@ -116,7 +113,7 @@ namespace UnityEngine
         {
             clips = clips.Append(clip).ToArray();
             clipNames = clipNames.Append(newName).ToArray();
-            States[newName] = new AnimationState(newName, clip);
+            States[newName] = new AnimationState(clip);
         }
 
         private Dictionary<string, AnimationState> States
@@ -128,7 +125,7 @@ namespace UnityEngine
                     states = new Dictionary<string, AnimationState>();
                     for (int i = 0; i < clips.Length; i++)
                     {
-                        states[clipNames[i]] = new AnimationState(clipNames[i], clips[i]);
+                        states[clipNames[i]] = new AnimationState(clips[i]);
                     }
                 }
 

@@ -28,6 +28,10 @@ namespace UnityEngine
     {
         private bool playing;
         private bool paused;
+        /// <summary>
+        /// Seconds into the clip.
+        /// </summary>
+        private float time;
 
         [field: SerializeField]
         public AudioClip clip { get; set; }
@@ -40,11 +44,6 @@ namespace UnityEngine
 
         [field: SerializeField]
         public bool loop { get; set; }
-
-        /// <summary>
-        /// Seconds into the clip.
-        /// </summary>
-        public float time { get; set; }
 
         public bool isPlaying => playing && !paused;
 
@@ -62,7 +61,6 @@ namespace UnityEngine
         {
             playing = false;
             paused = false;
-            time = 0;
         }
 
         public void Pause()
@@ -72,18 +70,13 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            if (!isPlaying)
+            if (!isPlaying || loop)
             {
                 return;
             }
 
-            float length = clip != null ? clip.length : 0f;
             time += Time.unscaledDeltaTime * Math.Abs(pitch);
-            if (loop)
-            {
-                time = length > 0 ? time % length : 0f;
-            }
-            else if (time >= length)
+            if (time >= (clip != null ? clip.length : 0f))
             {
                 Stop();
             }

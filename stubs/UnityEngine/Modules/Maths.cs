@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public float yMin => y;
         public float yMax => y + height;
-        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
     }
 
     public struct Bounds
@@ -77,19 +76,6 @@ namespace UnityEngine
             this.g = g;
             this.b = b;
             this.a = a;
-        }
-
-        public Color(float r, float g, float b) : this(r, g, b, 1)
-        {
-        }
-
-        /// <summary>
-        /// t is clamped to 0..1.
-        /// </summary>
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
     }
 

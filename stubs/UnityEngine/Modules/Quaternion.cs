@@ -37,12 +37,10 @@ namespace UnityEngine
         /// <summary>
         /// Rotates z degrees around z, then x around x, then y around y (all in world axes).
         /// </summary>
-        public static Quaternion Euler(float x, float y, float z)
+        public static Quaternion Euler(Vector3 euler)
         {
-            return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+            return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
         }
-
-        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
         /// <summary>
         /// Angles in 0..360, the inverse of Euler.
@@ -70,10 +68,6 @@ namespace UnityEngine
                 }
 
                 return new Vector3(Mathf.Repeat(ex * Mathf.Rad2Deg, 360), Mathf.Repeat(ey * Mathf.Rad2Deg, 360), Mathf.Repeat(ez * Mathf.Rad2Deg, 360));
-            }
-            set
-            {
-                this = Euler(value);
             }
         }
 
@@ -120,8 +114,6 @@ namespace UnityEngine
             float sz = (float)Math.Sqrt(1 + f.z - r.x - u.y) * 2;
             return new Quaternion((f.x + r.z) / sz, (f.y + u.z) / sz, 0.25f * sz, (r.y - u.x) / sz);
         }
-
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 

@@ -40,20 +40,6 @@ namespace UnityEngine
     {
         private Dictionary<int, Color> colors = new Dictionary<int, Color>();
         private Dictionary<int, float> floats = new Dictionary<int, float>();
-        private Material owner;
-
-        internal Material()
-        {
-            owner = this;
-        }
-
-        public Shader shader { get; set; }
-
-        public Color color
-        {
-            get => GetColor("_Color");
-            set => SetColor("_Color", value);
-        }
 
         /// <summary>
         /// White until set, as a fresh material's colour is.
@@ -62,33 +48,14 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value)
         {
-            Own();
             colors[Shader.PropertyToID(name)] = value;
         }
-
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0f;
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
 
         public void SetFloat(int nameID, float value)
         {
-            Own();
             floats[nameID] = value;
-        }
-
-        /// <summary>
-        /// A copy made by Instantiate starts on the original's tables; it takes its own before the first change.
-        /// </summary>
-        private void Own()
-        {
-            if (owner != this)
-            {
-                colors = new Dictionary<int, Color>(colors);
-                floats = new Dictionary<int, float>(floats);
-                owner = this;
-            }
         }
     }
 
@@ -126,9 +93,6 @@ namespace UnityEngine
     public enum FontStyle
     {
         Normal,
-        Bold,
-        Italic,
-        BoldAndItalic,
     }
 
     public sealed class Camera : Behaviour

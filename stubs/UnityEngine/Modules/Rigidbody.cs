@@ -1,15 +1,11 @@
 // Stand-in for the Unity engine: Rigidbody (per-frame integration of forces, gravity and spin) and ForceMode.
 // Settings are serialized fields ([field: SerializeField] on properties), so Instantiate copies them as Unity does.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
         Acceleration = 5,
     }
 
@@ -24,13 +20,7 @@ namespace UnityEngine
         public Vector3 angularVelocity { get; set; }
 
         [field: SerializeField]
-        public bool useGravity { get; set; } = true;
-
-        [field: SerializeField]
         public bool isKinematic { get; set; }
-
-        [field: SerializeField]
-        public float mass { get; set; } = 1;
 
         /// <summary>
         /// Spin cap in radians per second.
@@ -44,46 +34,20 @@ namespace UnityEngine
         private int lastFrame = -1;
 
         /// <summary>
-        /// Force and Acceleration act over the next frame, Impulse and VelocityChange at once; the mass divides Force
-        /// and Impulse.
-        /// </summary>
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 change = IsMassScaled(mode) ? force / mass : force;
-            if (IsContinuous(mode))
-            {
-                acceleration += change;
-            }
-            else
-            {
-                velocity += change;
-            }
-        }
-
-        /// <summary>
-        /// Torque about the body's own axes, applied like AddForce; the inertia is taken as the mass.
+        /// Torque about the body's own axes as ForceMode.Acceleration (the one mode the game passes): it acts over the
+        /// next frame.
         /// </summary>
         public void AddRelativeTorque(Vector3 torque, ForceMode mode)
         {
-            Vector3 change = transform.rotation * (IsMassScaled(mode) ? torque / mass : torque);
-            if (IsContinuous(mode))
-            {
-                angularAcceleration += change;
-            }
-            else
-            {
-                angularVelocity += change;
-            }
+            angularAcceleration += transform.rotation * torque;
         }
 
-        private static bool IsMassScaled(ForceMode mode) => mode == ForceMode.Force || mode == ForceMode.Impulse;
-        private static bool IsContinuous(ForceMode mode) => mode == ForceMode.Force || mode == ForceMode.Acceleration;
-
         /// <summary>
-        /// Pushes away from explosionPosition, falling off linearly to nothing at explosionRadius (a radius of 0
-        /// reaches everywhere). The direction is taken from upwardsModifier below the explosion, which adds lift.
+        /// A force (ForceMode.Force on a mass of 1, acting over the next frame) away from explosionPosition, falling
+        /// off linearly to nothing at explosionRadius (a radius of 0 reaches everywhere). The direction is taken from
+        /// upwardsModifier below the explosion, which adds lift.
         /// </summary>
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
         {
             Vector3 position = transform.position;
             float distance = Vector3.Distance(position, explosionPosition);
@@ -94,7 +58,7 @@ namespace UnityEngine
 
             float falloff = explosionRadius > 0 ? 1 - distance / explosionRadius : 1;
             Vector3 direction = (position - (explosionPosition - Vector3.up * upwardsModifier)).normalized;
-            AddForce(direction * (explosionForce * falloff), mode);
+            acceleration += direction * (explosionForce * falloff);
         }
 
         internal override void EngineUpdate()
@@ -114,7 +78,7 @@ namespace UnityEngine
             }
 
             float deltaTime = Time.deltaTime;
-            velocity += (acceleration + (useGravity ? Gravity : Vector3.zero)) * deltaTime;
+            velocity += (acceleration + Gravity) * deltaTime;
             Vector3 spin = angularVelocity + angularAcceleration * deltaTime;
             angularVelocity = spin.magnitude > maxAngularVelocity ? spin.normalized * maxAngularVelocity : spin;
             acceleration = Vector3.zero;
