@@ -129,6 +129,14 @@ namespace Example
             return box;
         }
 
+        /// <summary>A haptic controller on go playing one impulse per (delay, impact) pair, on loop or once.</summary>
+        public static HapticController Haptic(GameObject go, bool loop, params (float delay, DallaVo.HapticFeedback.ImpactStyle impact)[] keyframes)
+        {
+            Type keyframe = typeof(HapticController).GetNestedType("HapticKeyframe", BindingFlags.NonPublic);
+            return Fill(go.AddComponent<HapticController>(), "loop", loop, "keyframes",
+                Array.ConvertAll(keyframes, pair => New(keyframe, "delayFromPreviousKeyframe", pair.delay, "impact", pair.impact)));
+        }
+
         public static AnimationClip Clip(string name, float length)
         {
             return new AnimationClip { name = name, length = length };

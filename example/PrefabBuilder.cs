@@ -77,7 +77,7 @@ namespace Example
                 "popDeathAnimationInfo", Info("Pop", 0.8f), "attackAnimatonTriggerName", "Attack", "respawnTriggerName", "Respawn",
                 "cachedAnimator", root.AddComponent<Animator>(), "healthComponent", Fill(root.AddComponent<HealthComponent>(), "maxHealth", health),
                 "closeDistanceToTarget", 6f, "attackDistance", 2f, "enemyType", type, "modelRootTransform", model,
-                "hideRenderersOnDeath", renderers.ToArray(), "hapticControllerForExplosion", root.AddComponent<HapticController>());
+                "hideRenderersOnDeath", renderers.ToArray(), "hapticControllerForExplosion", Haptic(root, false, (0f, DallaVo.HapticFeedback.ImpactStyle.Heavy)));
 
             foreach (string swarm in new[] { "movingToGetTargetInSightController", "movingToTargetController" })
             {

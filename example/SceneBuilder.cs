@@ -49,6 +49,7 @@ namespace Example
             var cam = Make<Camera>("Main Camera", rig, new Vector3(0, 14, -10));
             cam.transform.rotation = Quaternion.AngleAxis(50, Vector3.right);
             cam.fieldOfView = 60;
+            Fill(cam.gameObject.AddComponent<CameraAspectFov>(), "cachedCamera", cam, "referenceAspectRatio", new Vector2(9, 16));
             Transform points = NewRoot("CameraPoints");
             GameCamera.GameCameraTranstionInfo Point(GameCamera.CameraTransition which, Vector3 position, float angle)
             {
@@ -163,7 +164,7 @@ namespace Example
                 "bulletOrigin", Child("Muzzle", gunTransform, new Vector3(0, 0, 0.05f)).transform,
                 "targettingRenderer", aimLine, "reloadingUi", reloading,
                 "audioControllerShoot", Audio("ShootAudio", gunTransform), "audioControllerReloaded", Audio("ReloadedAudio", gunTransform),
-                "hapticControllerReload", Make<HapticController>("ReloadHaptic", gunTransform), "audioControllerShootEmpty", Audio("EmptyAudio", gunTransform),
+                "hapticControllerReload", Haptic(Child("ReloadHaptic", gunTransform), false, (0f, DallaVo.HapticFeedback.ImpactStyle.Light), (0.2f, DallaVo.HapticFeedback.ImpactStyle.Light)), "audioControllerShootEmpty", Audio("EmptyAudio", gunTransform),
                 "inactiveAlpha", 0.1f, "targettingLimit", 40f, "initialTargettingSpeedAcceleration", 1f, "targettingObject", aim);
 
             // The flamethrower sits on its own root: the player is hidden at its Start, and the
@@ -177,7 +178,7 @@ namespace Example
                 "rayLayerMask", Mask(GameEnums.Layer.Enemy), "rayAccelerationDuration", 0.5f, "applyDamageDelay", 0.2f,
                 "stateTimer", Fill(flameRoot.gameObject.AddComponent<Game.Timer.BaseTimer>(), "duration", 5f), "aimSpeedMultiplier", 3f,
                 "headshotStreakUi", streak, "gameCamera", gameCamera, "audioSourceController", flameAudio,
-                "hapticController", Make<HapticController>("FlameHaptic", flameRoot));
+                "hapticController", Haptic(Child("FlameHaptic", flameRoot), true, (0.1f, DallaVo.HapticFeedback.ImpactStyle.Light)));
 
             Fill(player, "gun", gun, "stateHandlerFlamethrower", flamethrower, "killZoneTransform", killZone, "bodyTransform", body,
                 "headTransform", Child("Head", playerRoot, new Vector3(0, 1.8f, 0)).transform, "fractionHeadMoveToGun", 0.5f,

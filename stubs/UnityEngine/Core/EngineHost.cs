@@ -35,6 +35,9 @@ namespace UnityEngine
             PlayerPrefs.Load();
         }
 
+        /// <summary>The screen's safe area in pixels from the bottom left (a notch); null for the whole screen.</summary>
+        public static Rect? SafeArea { get; set; }
+
         public static string ResourcesFolder => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>Destroys every object (without calling scripts) and clears all engine state.</summary>
@@ -56,6 +59,7 @@ namespace UnityEngine
             OpenedUrls.Clear();
             Log.Clear();
             AudioListener.volume = 1f;
+            SafeArea = null;
             FrameCount = 0;
             PlayerPrefs.Load();
         }

@@ -94,7 +94,7 @@ namespace UnityEngine
 
         public static int height => EngineHost.screenHeight;
 
-        public static Rect safeArea => new Rect(0, 0, width, height);
+        public static Rect safeArea => EngineHost.SafeArea ?? new Rect(0, 0, width, height);
 
         public static ScreenOrientation orientation => width > height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
     }

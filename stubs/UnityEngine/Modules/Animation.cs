@@ -39,6 +39,7 @@ namespace UnityEngine
         /// <summary>
         /// Seconds.
         /// </summary>
+        [field: SerializeField]
         public float length { get; set; }
     }
 
@@ -180,6 +181,14 @@ namespace UnityEngine
         /// </summary>
         public void Sample()
         {
+        }
+
+        /// <summary>
+        /// A disabled animation stops.
+        /// </summary>
+        private void OnDisable()
+        {
+            Stop();
         }
 
         internal override void EngineUpdate()

@@ -57,6 +57,8 @@ namespace UnityEngine
         {
             floats[nameID] = value;
         }
+
+        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0f;
     }
 
     public sealed class Shader : Object
