@@ -164,7 +164,9 @@ namespace Example
                 "bulletOrigin", Child("Muzzle", gunTransform, new Vector3(0, 0, 0.05f)).transform,
                 "targettingRenderer", aimLine, "reloadingUi", reloading,
                 "audioControllerShoot", Audio("ShootAudio", gunTransform), "audioControllerReloaded", Audio("ReloadedAudio", gunTransform),
-                "hapticControllerReload", Haptic(Child("ReloadHaptic", gunTransform), false, (0f, DallaVo.HapticFeedback.ImpactStyle.Light), (0.2f, DallaVo.HapticFeedback.ImpactStyle.Light)), "audioControllerShootEmpty", Audio("EmptyAudio", gunTransform),
+                "hapticControllerReload", Haptic(Child("ReloadHaptic", gunTransform), false,
+                    (0f, DallaVo.HapticFeedback.ImpactStyle.Light), (0.2f, DallaVo.HapticFeedback.ImpactStyle.Light)),
+                "audioControllerShootEmpty", Audio("EmptyAudio", gunTransform),
                 "inactiveAlpha", 0.1f, "targettingLimit", 40f, "initialTargettingSpeedAcceleration", 1f, "targettingObject", aim);
 
             // The flamethrower sits on its own root: the player is hidden at its Start, and the
