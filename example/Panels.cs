@@ -24,6 +24,10 @@ namespace Example
                     string value = node.Value?.ToString() ?? "";
                     if (node.Value is UiDataStorageNodeButton)
                     {
+                        if (!OnScreen(panel, node.Key))
+                        {
+                            continue;
+                        }
                         buttons.Add(node.Key + (value == "enabled" ? "" : $"({value})"));
                     }
                     else if (value.Length > 0 && value != "shown" && value != "None")
@@ -107,9 +111,42 @@ namespace Example
             return false;
         }
 
+        /// <summary>A node of a shown panel that is on screen; a press or text goes to the one the ui manager finds.</summary>
         static bool Has<TNode>(string node) where TNode : UiDataStorageNode
         {
-            return Manager()?.FindNode<TNode>(node) != null;
+            TNode found = Manager()?.FindNode<TNode>(node);
+            return found != null && Shown().Any(panel => Nodes(panel).Any(pair => pair.Value == found && OnScreen(panel, pair.Key)));
+        }
+
+        /// <summary>
+        /// Whether a node is on screen with its panel: the main menu shows some of its buttons only under a
+        /// selector that is On, or while their bit is set in its navigation mask.
+        /// </summary>
+        static bool OnScreen(UiManager.Panel panel, string node)
+        {
+            var menu = panel.Data as Template.UiDataPanelMainMenu;
+            if (menu == null)
+            {
+                return true;
+            }
+            switch (node)
+            {
+                case "soundButton": case "musicButton": case "hapticButton": case "nameButton": case "gdprButton": case "settingsCloseButton":
+                    return menu.settingsMenuSelector.CurrentBooleanState;
+                case "extraLifeButton":
+                    return menu.extraLifeSelector.CurrentBooleanState;
+                case "startButton":
+                    return menu.startButtonSelector.CurrentBooleanState;
+                case "noAdsButton":
+                    // Gated by its own pressEnabled; nothing sets the NoAds bit.
+                    return true;
+                case "leaderboardButton":
+                    return menu.navigationButtonMask.IsSet(UiDataStorageNodeSelectorNavigationBarBitmask.ButtonId.Leaderboards);
+                default:
+                    // settingsButton, rewardButton and the store buttons: the bit of the same name.
+                    return !Enum.TryParse(node.Replace("Button", ""), true, out UiDataStorageNodeSelectorNavigationBarBitmask.ButtonId bit)
+                        || menu.navigationButtonMask.IsSet(bit);
+            }
         }
 
         static bool Use<TNode>(string kind, string node, Func<bool> use) where TNode : UiDataStorageNode

@@ -10,12 +10,12 @@ namespace Example
 {
     /// <summary>
     /// Prints what a player would see: game state and level, live zombies, coins, the texts on screen,
-    /// the open panels, pages and mails opened, and the new log lines.
+    /// the open panels, pages and mails opened, notifications scheduled, the banner advert, and the new log lines.
     /// </summary>
     public static class View
     {
-        static int logShown, urlsShown;
-        static string webViewShown;
+        static int logShown, urlsShown, notificationsShown;
+        static string webViewShown, bannerShown = "hidden";
 
         public static void Print(TextWriter output)
         {
@@ -60,6 +60,28 @@ namespace Example
                 output.WriteLine("  web view: " + page);
             }
             webViewShown = page;
+
+            var notifications = One<DallaVo.LocalNotifications.LocalNotificationManager>();
+            List<DallaVo.LocalNotifications.LocalNotification> scheduled = notifications?.Scheduled ?? new List<DallaVo.LocalNotifications.LocalNotification>();
+            if (scheduled.Count < notificationsShown)
+            {
+                output.WriteLine("  notifications cancelled");
+                notificationsShown = 0;
+            }
+            foreach (var notification in scheduled.Skip(notificationsShown))
+            {
+                output.WriteLine($"  notification in {notification.Delay.TotalMinutes} minutes: \"{notification.Text}\"");
+            }
+            notificationsShown = scheduled.Count;
+
+            var adverts = One<DallaVo.Utilities.Adverts.AdvertManager>();
+            string banner = adverts != null && adverts.HasAdvert(DallaVo.Utilities.Adverts.AdType.Banner) && !adverts.BannerHidden
+                ? $"shown at the {adverts.BannerPosition.ToString().ToLowerInvariant()}" : "hidden";
+            if (banner != bannerShown)
+            {
+                output.WriteLine("  banner advert " + banner);
+            }
+            bannerShown = banner;
 
             List<string> log = EngineHost.Log;
             logShown = Math.Min(logShown, log.Count);

@@ -129,6 +129,7 @@ namespace Game.Tests
         {
             var game = new TestGame().ToTheMenu();
             game.Restart();
+            game.ThroughTheStore();
             var store = game.Manager<TemplateStoreManager>();
             int logged = Firebase.Analytics.FirebaseAnalytics.Log.Count;
 

@@ -140,6 +140,7 @@ namespace Game.Tests
             Firebase();
             GameAnalyticsLines();
 
+            game.Do("press settingsButton", "wait 1");
             ToggleAnalytics(game, "gdprButton");
             game.Do("press startButton", "weapon 0", "wait 1");
             Assert.Equal(new[] { "SetAnalyticsCollectionEnabled False" }, Firebase());

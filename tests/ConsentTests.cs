@@ -121,9 +121,9 @@ namespace Game.Tests
             Assert.False(game.Manager<AdvertManager>().AcceptedAds);
             Assert.True(AnalyticsSends(game));
 
-            // The main menu's settings GDPR button closes the banner and opens the panel in Settings.
-            game.Do("press settingsButton", "wait 1");
-            game.Do("press gdprButton", "wait 1");
+            // With the banner closed, the main menu's settings GDPR button opens the panel in Settings.
+            game.Do("press closeButton", "wait 1", "press settingsButton", "wait 1");
+            Assert.True(game.Do("press gdprButton", "wait 1"));
             Assert.Null(game.Panel("uiscene_gdpr_banner"));
             Assert.Equal(GdprMode.Settings, Gdpr(game).modeSelector.CurrentState);
             game.Do("press adsSwitch", "press closeButton", "wait 1");

@@ -170,10 +170,12 @@ namespace Game.Tests
         [Fact]
         public void ABounceClipPlaysOnResumesAfterReEnableAndReportsItsEndOnce()
         {
-            new TestGame();
+            // On the main menu, where the game runs; a clip plays in scaled time.
+            new TestGame().Do("press acceptButton", "wait 1");
             var (node, animation) = Bounce();
             int finished = 0;
             node.finishedAction += () => finished++;
+            EngineHost.Step();
             Assert.True(animation.isPlaying);
 
             animation.gameObject.SetActive(false);

@@ -30,6 +30,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AButtonOfTheClosedSettingsIsNotOnScreenSoItsPressIsRefused()
+        {
+            var game = new TestGame().ToTheMenu();
+
+            Assert.False(game.Do("press settingsCloseButton"));
+            game.Do("wait 1", "press settingsButton", "wait 1");
+            Assert.Equal(0f, Time.timeScale);
+        }
+
+        [Fact]
         public void SettingsAndTheNameAreAppliedSavedAndShownAgainAfterARestart()
         {
             var game = new TestGame().ToTheMenu();

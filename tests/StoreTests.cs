@@ -24,7 +24,10 @@ namespace Game.Tests
         {
             var game = Launch();
             var store = game.Manager<TemplateStoreManager>();
-            game.Do("press rewardButton", "wait 1", "press rewardButton", "wait 1");
+            game.ThroughTheStore();
+            game.Do("press rewardButton", "wait 1");
+            game.ThroughTheStore();
+            game.Do("press rewardButton", "wait 1");
             Assert.Equal(2 * store.RewardCurrency, store.Currency);
             Assert.Equal(4, game.Menu.storeBasicBadgeText.Number);
             Assert.Equal(UiDataStorageNodeBounce.Animation.Level1, game.Menu.storeBasicBounce.animation.Value);

@@ -71,6 +71,15 @@ namespace Game.Tests
             return this;
         }
 
+        /// <summary>
+        /// From the menu to the store and back: the menu is set up again, and shows its reward button when a
+        /// rewarded advert is loaded.
+        /// </summary>
+        public void ThroughTheStore()
+        {
+            Do("press storeBasicButton", "wait 1", "press backButton", "wait 1");
+        }
+
         /// <summary>Accepts consent on a first launch, presses Start and picks the weapon: a level is running.</summary>
         public void StartLevel(int weapon = 0)
         {

@@ -39,8 +39,7 @@ namespace UnityEngine
         /// <summary>
         /// Seconds.
         /// </summary>
-        [field: SerializeField]
-        public float length { get; set; }
+        public float length;
     }
 
     public sealed class AnimationState
