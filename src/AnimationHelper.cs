@@ -8,7 +8,7 @@ public static class AnimationHelper
     public static void SampleAnimation(Animation animation, AnimationState animationState, float normalizedSampleTime, bool stopAnimationAfterSample = true)
     {
         // The state must be playing for Sample to apply its pose.
-        animation.Play();
+        animation.Play(animationState.name);
         animationState.normalizedTime = normalizedSampleTime;
         animation.Sample();
 

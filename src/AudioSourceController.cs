@@ -42,8 +42,9 @@ public class AudioSourceController : MonoBehaviour
 
     public void Play()
     {
-        // Restores full volume in case an earlier FadeOut left the source silent.
+        // Restores full volume and ends any fade, in case an earlier FadeOut left the source silent.
         audioSource.volume = originalVolume;
+        fading = false;
 
         if (!Mathf.Approximately(0f, pitchVariation))
         {

@@ -20,6 +20,12 @@ public class CameraShake : MonoBehaviour
 
     public void Activate(bool activate)
     {
+        // A repeated call changes nothing, so the rest position is only recorded from rest.
+        if(activate == isActivated)
+        {
+            return;
+        }
+
         isActivated = activate;
 
         if(activate)

@@ -116,8 +116,7 @@ public class Enemy : MonoBehaviour
 
         healthComponent.OnReachedZeroHealth += HealthComponent_OnReachedZeroHealth;
 
-        // Fire support is optional here, but the death branch calls stateHandlerOnFire.EndState
-        // with no null check.
+        // Fire support is optional; the death branch only ends a fire when there is one.
         if (stateHandlerOnFire != null)
         {
             stateHandlerOnFire.OnStateEnd += FireStateEnd;
@@ -388,7 +387,10 @@ public class Enemy : MonoBehaviour
                 // and OnStateChange are called the same way.
                 OnDeath.Invoke(this);
                 ShowBodyParts(false);
-                stateHandlerOnFire.EndState();
+                if (stateHandlerOnFire != null)
+                {
+                    stateHandlerOnFire.EndState();
+                }
                 deathTime = Time.time;
                 break;
 

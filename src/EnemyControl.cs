@@ -195,9 +195,9 @@ public class EnemyControl : MonoBehaviour
 
     private Enemy GetFirstInactiveEnemy(Enemy.EnemyType enemyType)
     {
-        // Returns null when every instance of the type is in use; callers then lower the kill
-        // target.
-        return cachedEnemies[enemyType].FirstOrDefault(item => item.CurrentState == Enemy.State.Inactive);
+        // Returns null when every instance of the type is in use, or for a type with no pool such
+        // as an unclaimed Invalid slot; callers then lower the kill target.
+        return cachedEnemies.TryGetValue(enemyType, out HashSet<Enemy> enemies) ? enemies.FirstOrDefault(item => item.CurrentState == Enemy.State.Inactive) : null;
     }
 
     private void UpdateUi()
@@ -307,7 +307,8 @@ public class EnemyControl : MonoBehaviour
         bool rowsFull = false;
 
         // Each pass adds an enemy to each row with a coin flip, up to 12 a row, until spawnTotal
-        // is reached or every row holds 12. Rows times 12 caps the initial wave at 240.
+        // is reached or every row holds 12. Rows times 12 caps the initial wave at 240; the kill
+        // target is lowered by the enemies past the cap.
         while (!rowsFull)
         {
             // fill use all rows until they are full, with an equal chance of adding an enemy on each row pass
@@ -339,6 +340,7 @@ public class EnemyControl : MonoBehaviour
                 }
             }
         }
+        CurrentWaveKillTarget -= spawnTotal - currentEnemyCount;
         // rows will now contain the exact enemy distribution to spawn on the initial wave
 
         int indexInSpawnOrdering = 0;

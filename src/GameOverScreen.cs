@@ -16,6 +16,7 @@ public class GameOverScreen : MonoBehaviour
     private AnimationClip animationClipHide;
     [SerializeField]
     private Text levelText;
+    private Material wipeMaterial;
 
     public event Action OnDisplayComplete;
 
@@ -40,8 +41,12 @@ public class GameOverScreen : MonoBehaviour
 
         levelText.text = (currentLevel + 1).ToString();
 
-        // A per-screen copy, so setting _wipe leaves the shared material asset unchanged.
-        screenWipeImage.material = Instantiate(screenWipeImage.material);
+        // A per-screen copy, made at the first display, so setting _wipe leaves the shared material
+        // asset unchanged.
+        if (wipeMaterial == null)
+        {
+            wipeMaterial = screenWipeImage.material = Instantiate(screenWipeImage.material);
+        }
     }
 
     private void Update()

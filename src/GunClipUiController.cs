@@ -10,8 +10,8 @@ public class GunClipUiController : MonoBehaviour
 
     public void SetSelectedGun(Gun.GunType gunType)
     {
-        // FirstOrDefault leaves this null when no clip UI matches the gun type; Display and
-        // ReloadComplete allow for that.
+        // FirstOrDefault leaves this null when no clip UI matches the gun type; each method below
+        // allows for that.
         selectedGunClipUi = gunClipUis.FirstOrDefault(item => item.GunType == gunType);
     }
 
@@ -31,11 +31,15 @@ public class GunClipUiController : MonoBehaviour
 
     public void PlayBulletAnimation(int index)
     {
+        if (selectedGunClipUi == null)
+            return;
         selectedGunClipUi.PlayBulletAnimation(index);
     }
 
     public void SetReloadedFraction(float reloadedFraction)
     {
+        if (selectedGunClipUi == null)
+            return;
         selectedGunClipUi.SetReloadedFraction(reloadedFraction);
     }
 

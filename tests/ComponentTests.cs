@@ -191,6 +191,8 @@ namespace Game.Tests
 
             shake.Activate(true);
             EngineHost.Run(0.3f);
+            shake.Activate(true);
+            EngineHost.Run(0.1f);
             Vector3 offset = go.transform.localPosition - new Vector3(1, 2, 3);
             Assert.True(offset.magnitude > 0 && Mathf.Abs(offset.x) <= 0.15f && Mathf.Abs(offset.y) <= 0.15f && offset.z == 0);
 

@@ -160,6 +160,15 @@ namespace Game.Tests
             Assert.False(flamethrower.IsEnabled);
             Assert.False(Get<bool>(TheGun(game), "blockShots"));
             Assert.Equal(GameCamera.CameraTransition.Default, game.Find<GameCamera>().CurrentTransitionInfo.cameraTransition);
+
+            // Started again while its sound still fades, the flamethrower is heard at full volume.
+            flamethrower.EnterState();
+            game.Do("wait 0.1");
+            flamethrower.EndState();
+            game.Do("wait 0.1");
+            flamethrower.EnterState();
+            game.Do("wait 1");
+            Assert.Equal(1f, Get<AudioSourceController>(flamethrower, "audioSourceController").GetComponent<AudioSource>().volume);
         }
 
         [Fact]

@@ -437,10 +437,11 @@ namespace Template
         private void OnAdvertIdentifierReady()
         {
             // Ad consent is only ever cleared here, never set; the player must turn it back on in
-            // settings.
+            // settings. The advert manager is told at once.
             if (AdvertManager.IdentifierSupported && !AdvertManager.TrackingEnabled)
             {
                 AcceptedGdprAds = false;
+                AdvertManager.UpdateConsent(GdprAgeConfirmed, AcceptedGdprAds);
             }
         }
 

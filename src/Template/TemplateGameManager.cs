@@ -259,7 +259,7 @@ namespace Template
 			{
                 if (!Muted)
                 {
-                    AudioListener.volume = value ? 1.0f : 0.0f;
+                    AudioListener.volume = value ? Volume : 0.0f;
                 }
 
                 if(mainMenuPanel != null)
@@ -298,7 +298,7 @@ namespace Template
             {
                 PlayerPrefs.SetFloat(GameManagerSoundVolumeKey, value);
 
-                if (!soundMuted)
+                if (!soundMuted && SoundEnabled)
                 {
                     AudioListener.volume = value;
                 }
@@ -1383,6 +1383,10 @@ namespace Template
 			else if (RuntimeConfiguration.gameSettings.autoRestartGame || levelCompleted)
 			{
 				StartCoroutine(WaitForAutoRestart(delay));
+			}
+			else
+			{
+				waitingForAutoRestart = false;
 			}
 		}
 

@@ -201,7 +201,7 @@ namespace DallaVo.AssetManagement
 
             public override bool Cancel()
             {
-	            return base.Cancel() && handle.Cancel();
+	            return base.Cancel() && (handle == null || handle.Cancel());
             }
 
             private class Operation<TAsset> : IAsynchronousOperation<TAsset>, IAsynchronousOperationFailure

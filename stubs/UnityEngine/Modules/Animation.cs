@@ -46,10 +46,16 @@ namespace UnityEngine
     {
         private readonly AnimationClip clip;
 
-        internal AnimationState(AnimationClip clip)
+        internal AnimationState(AnimationClip clip, string name)
         {
             this.clip = clip;
+            this.name = name;
         }
+
+        /// <summary>
+        /// The name the clip was added under.
+        /// </summary>
+        public string name { get; }
 
         public float length => clip.length;
 
@@ -98,7 +104,7 @@ namespace UnityEngine
             {
                 if (!States.TryGetValue(name, out AnimationState state) && clip != null && clip.name == name)
                 {
-                    state = new AnimationState(clip);
+                    state = new AnimationState(clip, name);
                     states.Add(name, state);
                 }
 
@@ -113,7 +119,7 @@ namespace UnityEngine
         {
             clips = clips.Append(clip).ToArray();
             clipNames = clipNames.Append(newName).ToArray();
-            States[newName] = new AnimationState(clip);
+            States[newName] = new AnimationState(clip, newName);
         }
 
         private Dictionary<string, AnimationState> States
@@ -125,7 +131,7 @@ namespace UnityEngine
                     states = new Dictionary<string, AnimationState>();
                     for (int i = 0; i < clips.Length; i++)
                     {
-                        states[clipNames[i]] = new AnimationState(clips[i]);
+                        states[clipNames[i]] = new AnimationState(clips[i], clipNames[i]);
                     }
                 }
 
