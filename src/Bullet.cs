@@ -141,10 +141,10 @@ public class Bullet : MonoBehaviour
             transform.forward = heading;
 
             // Do raycast manually for custom raycast start and end offset
-            Vector3 inverseLastMovement = transform.position - lastFramePosition;
+            Vector3 lastMovement = transform.position - lastFramePosition;
             // This is the direction actually moved this frame. After a bounce, heading has already
             // changed.
-            var movementDirection = inverseLastMovement.normalized;
+            var movementDirection = lastMovement.normalized;
             
             // Ray positions/distance
             float additionalRayOffsetFromTargetMovement = maxTargetMovementSpeed * Time.deltaTime;

@@ -20,14 +20,13 @@ public class CameraFov : MonoBehaviour
     void Start()
     {
         float currentAspect = (float) Screen.width / (float) Screen.height;
-        float minRatio = (float) baseAspectRatio.x / (float) baseAspectRatio.y;
-        float maxRatio = (float) maxAspectRatio.x / (float) maxAspectRatio.y;
+        float minRatio = baseAspectRatio.x / baseAspectRatio.y;
+        float maxRatio = maxAspectRatio.x / maxAspectRatio.y;
 
         // InverseLerp clamps to 0..1, so aspects outside the range use the end values.
         float lerpVal = Mathf.InverseLerp(minRatio, maxRatio, currentAspect);
 
         // For example, halfway between the two aspects with a range of 50..70 gives 60.
-        float computedFov = Mathf.Lerp(fovRange.x, fovRange.y, lerpVal);
-        camera.fieldOfView = computedFov;
+        camera.fieldOfView = Mathf.Lerp(fovRange.x, fovRange.y, lerpVal);
     }
 }

@@ -8,7 +8,7 @@ public class DisplayCanvasGroup : MonoBehaviour
     [SerializeField]
     private float fadeSpeed = 1;
 
-    private float fadeTimer;
+    private float currentAlpha;
     private float alphaTarget;
 
     public event Action <float> OnFadeComplete;
@@ -16,7 +16,7 @@ public class DisplayCanvasGroup : MonoBehaviour
     private void UpdateAlpha ()
     {
         // The fade value is used directly as alpha, from 0 to 1.
-        canvasGroup.alpha = fadeTimer;
+        canvasGroup.alpha = currentAlpha;
     }
 
     public void Display (bool display, bool instant = false)
@@ -25,7 +25,7 @@ public class DisplayCanvasGroup : MonoBehaviour
 
         if (instant)
         {
-            fadeTimer = alphaTarget;
+            currentAlpha = alphaTarget;
             UpdateAlpha ();
         }
 
@@ -42,13 +42,13 @@ public class DisplayCanvasGroup : MonoBehaviour
 
     private void Update ()
     {
-        if (!Mathf.Approximately (fadeTimer, alphaTarget))
+        if (!Mathf.Approximately (currentAlpha, alphaTarget))
         {
             // Unscaled time keeps fades running while the game is paused; fadeSpeed 2 fades fully
             // in half a second.
-            fadeTimer = Mathf.MoveTowards (fadeTimer, alphaTarget, Time.unscaledDeltaTime * fadeSpeed);
+            currentAlpha = Mathf.MoveTowards (currentAlpha, alphaTarget, Time.unscaledDeltaTime * fadeSpeed);
             UpdateAlpha ();
-            if (Mathf.Approximately (fadeTimer, alphaTarget))
+            if (Mathf.Approximately (currentAlpha, alphaTarget))
             {
                 // Raised only for animated fades; an instant Display does not raise it.
                 OnFadeComplete?.Invoke (alphaTarget);

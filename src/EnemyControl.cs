@@ -135,8 +135,6 @@ public class EnemyControl : MonoBehaviour
         {
             // Fatty died, but isn't all zombies dead, so explode his nearby friends
 
-            int nearbyExplodingZombies = 0;
-
             foreach (Enemy.EnemyType type in cachedEnemies.Keys)
             {
                 foreach (Enemy enemy in cachedEnemies[type])
@@ -150,7 +148,6 @@ public class EnemyControl : MonoBehaviour
                             // A random delay per victim staggers the chain of explosions instead
                             // of firing them all in one frame.
                             enemy.ForceExplosionDeath(UnityEngine.Random.Range(0f, EnemySpawnData.explosionImpactMaxDelay));
-                            nearbyExplodingZombies++;
                         }
                     }
                 }
@@ -331,9 +328,9 @@ public class EnemyControl : MonoBehaviour
             {
                 // check through each row and ensure they are full
                 rowsFull = true; // assume rows full optimistically for each check pass
-                foreach (int a in enemyCountPerRow)
+                foreach (int rowEnemyCount in enemyCountPerRow)
                 {
-                    if (a < 12)
+                    if (rowEnemyCount < 12)
                     {
                         rowsFull = false;
                     }
@@ -346,14 +343,14 @@ public class EnemyControl : MonoBehaviour
         int indexInSpawnOrdering = 0;
 
         // spread out the columns to spawn to fill all road horizontally (if possible)
-        foreach (int rowNumber in enemyCountPerRow)
+        foreach (int rowEnemyCount in enemyCountPerRow)
         {
             // Each row is split into equal columns across the road and one enemy is jittered
             // within each column. A row with 0 enemies gives an infinite width, but its loop body
             // never runs.
-            float columnWidth = currentRoadWidth / rowNumber;
+            float columnWidth = currentRoadWidth / rowEnemyCount;
 
-            for (int i = 0; i < rowNumber; i++)
+            for (int i = 0; i < rowEnemyCount; i++)
             {
                 // Find the next enemy of the expected type
                 Enemy.EnemyType enemyToSpawnType = spawnOrdering[indexInSpawnOrdering];

@@ -53,8 +53,7 @@ public class GameCamera : MonoBehaviour
 
     public void TransitionCamera(CameraTransition cameraTransition)
     {
-        GameCameraTranstionInfo gameCameraTranstionInfo = GetCameraTransitionInfo(cameraTransition);
-        CurrentTransitionInfo = gameCameraTranstionInfo;
+        CurrentTransitionInfo = GetCameraTransitionInfo(cameraTransition);
 
         isTransitioning = true;
 
@@ -66,11 +65,11 @@ public class GameCamera : MonoBehaviour
     /// </summary>
     public GameCameraTranstionInfo GetCameraTransitionInfo(CameraTransition cameraTransition)
     {
-        foreach(GameCameraTranstionInfo x in gameCameraTransitionInfos)
+        foreach(GameCameraTranstionInfo transitionInfo in gameCameraTransitionInfos)
         {
-            if(x.cameraTransition == cameraTransition)
+            if(transitionInfo.cameraTransition == cameraTransition)
             {
-                return x;
+                return transitionInfo;
             }
         }
 

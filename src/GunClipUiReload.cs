@@ -23,7 +23,7 @@ public class GunClipUiReload : MonoBehaviour
         image.enabled = true;
         // The overlay shrinks as the reload progresses: a fraction of 0.25 gives a y scale of
         // 0.75.
-        float x = 1 - reloadedFraction;
-        reloadOverlay.transform.localScale = new Vector3(reloadOverlay.transform.localScale.x, x, reloadOverlay.transform.localScale.z);
+        float scaleY = 1 - reloadedFraction;
+        reloadOverlay.transform.localScale = new Vector3(reloadOverlay.transform.localScale.x, scaleY, reloadOverlay.transform.localScale.z);
     }
 }

@@ -19,9 +19,9 @@ public class HapticController : MonoBehaviour
     private float currentFrameTimer;
 
     /// <summary>
-    /// True once the index passes the last keyframe, which is the stopped state despite the name.
+    /// True once the index passes the last keyframe: stopped, or finished.
     /// </summary>
-    public bool IsPlaying { get { return (currentKeyframe >= keyframes.Length); } }
+    public bool IsStopped { get { return (currentKeyframe >= keyframes.Length); } }
 
     private void Awake()
     {
@@ -55,7 +55,7 @@ public class HapticController : MonoBehaviour
 
             if (loop)
             {
-                if (IsPlaying)
+                if (IsStopped)
                 {
                     currentKeyframe = 0;
                 }

@@ -12,7 +12,7 @@ public class LevelStatistics
     /// With no shots fired this is 0/0, so NaN goes into CeilToInt; rounding up turns 2 hits in 3
     /// shots into 67.
     /// </summary>
-    public int Accuracy { get { return Mathf.CeilToInt(((float)shotsHit / (float)shotsFired) * 100f); ; } }
+    public int Accuracy { get { return Mathf.CeilToInt(((float)shotsHit / (float)shotsFired) * 100f); } }
     public int CurrentHeadshotChain { get; private set; }
 
     public System.Action<int> OnHeadshotChainIncremented;

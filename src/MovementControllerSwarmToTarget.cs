@@ -19,11 +19,8 @@ public class MovementControllerSwarmToTarget : MovementControllerSwarm
         float closeDistanceToTarget, float destinationDistanceToTarget, float horizontalMovementExtent)
     {
         Initialise (uniqueId, transform, target, movementSpeed, movementControllerPool);
-        this.target = target;
-        this.movementControllerPool = movementControllerPool;
         this.closeDistanceToTarget = closeDistanceToTarget;
         this.destinationDistanceToTarget = destinationDistanceToTarget;
-        this.target = target;
         float horizontalOffset = transform.position.x - target.position.x;
         // Keeps the starting x offset from the target, so the approach runs straight in z until
         // close.
