@@ -80,7 +80,6 @@ namespace Template
                     yield return null;
                 }
 
-                var failed = AdvertManager.Failed;
                 var loadingGdpr = false;
 
                 if (GdprApplicable)
@@ -107,9 +106,7 @@ namespace Template
                         // is open.
                         loadingGdpr = true;
 
-                        var mode = GdprMode.BasicWelcome;
-
-                        ShowGdpr(mode, delegate { loadingGdpr = false; });
+                        ShowGdpr(GdprMode.BasicWelcome, delegate { loadingGdpr = false; });
                     }
                 }
                 else
@@ -131,8 +128,6 @@ namespace Template
                 {
                     yield return null;
                 }
-
-                var requestCount = AdvertManager.RequestCount;
             }
             
             yield return null;
@@ -317,13 +312,13 @@ namespace Template
                 var firstSessionBlockTime = (float)ExperimentManager.FirstSessionAdvertBlockTime.Value;
 
                 // In a first session the longer of the two block times applies.
-                var firstSessionTime = AnalyticsManager.FirstSession ? Mathf.Max(blockTime, firstSessionBlockTime) : blockTime;
+                var gameSessionBlockTime = AnalyticsManager.FirstSession ? Mathf.Max(blockTime, firstSessionBlockTime) : blockTime;
 
                 var playTime = Time.realtimeSinceStartup - gameStartTime;
                 
                 // A block time under 1 s turns the block off. An interval of 1 s or less turns
                 // interstitials off completely rather than allowing them all the time.
-                if ((firstSessionTime < 1f || playTime > firstSessionTime) && advertInterval > 1f)
+                if ((gameSessionBlockTime < 1f || playTime > gameSessionBlockTime) && advertInterval > 1f)
                 {
                     return ((Time.realtimeSinceStartup - advertShownTime) > advertInterval);
                 }
@@ -473,15 +468,15 @@ namespace Template
 
         private void LoadGdpr(GdprMode mode, Action completionAction = null)
         {
-            // The callback keeps the panel instance, which makes ShowingGdpr true. The local name
-            // hides the gdprPanel field on purpose; the field is set inside the callback.
-            var gdprPanel = new DefaultAsynchronousOperation<GdprPanel>(delegate (GdprPanel panel)
+            // The callback keeps the panel instance in the gdprPanel field, which makes ShowingGdpr
+            // true.
+            var panelOperation = new DefaultAsynchronousOperation<GdprPanel>(delegate (GdprPanel panel)
             {
                 this.gdprPanel = panel;
                 this.gdprPanel.Setup(false, this, new GdprPanelData(mode));
             });
 
-            UiManager.Load<GdprPanel>("uiscene_gdpr", gdprPanel, null, delegate()
+            UiManager.Load<GdprPanel>("uiscene_gdpr", panelOperation, null, delegate()
             {
                 completionAction?.Invoke();
             }, false, true);
@@ -498,13 +493,13 @@ namespace Template
 
         private void LoadGdprBanner(Action completionAction = null)
         {
-            var gdprPanel = new DefaultAsynchronousOperation<GdprBannerPanel>(delegate (GdprBannerPanel panel)
+            var panelOperation = new DefaultAsynchronousOperation<GdprBannerPanel>(delegate (GdprBannerPanel panel)
             {
                 gdprBannerPanel = panel;
                 gdprBannerPanel.Setup(this);
             });
             
-            UiManager.Load<GdprBannerPanel>("uiscene_gdpr_banner", gdprPanel, null, delegate()
+            UiManager.Load<GdprBannerPanel>("uiscene_gdpr_banner", panelOperation, null, delegate()
             {
                 completionAction?.Invoke();
             }, false, true);
@@ -672,9 +667,7 @@ namespace Template
 
             private void SetupAgeAccess()
             {
-                var gdprAgeConfirmed = gameManager.GdprAgeConfirmed;
-                
-                PanelData.acceptButton.pressEnabled.Value = gdprAgeConfirmed;
+                PanelData.acceptButton.pressEnabled.Value = gameManager.GdprAgeConfirmed;
             }
             
             private void SetupAccessSend()
@@ -817,11 +810,11 @@ namespace Template
                     string advertId = AdvertManager.Identifier;
 
                     string headlineLabel = delete ? "Delete" : "Access";
-                    string subjectLabel = PanelData.deviceSelector.CurrentStateString;
+                    string platformLabel = PanelData.deviceSelector.CurrentStateString;
 
 
                     string subject = $"{headlineLabel} my data [{advertId}]";
-                    string body = $"mode: {headlineLabel}\nname: {name}\nemail: {email}\nadvertising_identifier: [{advertId}]\nplatform: {subjectLabel}\ngame: {Application.productName}";
+                    string body = $"mode: {headlineLabel}\nname: {name}\nemail: {email}\nadvertising_identifier: [{advertId}]\nplatform: {platformLabel}\ngame: {Application.productName}";
 
                     DallaVo.Helper.EmailHelper.SendEmail(recipient, subject, body);
                     

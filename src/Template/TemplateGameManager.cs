@@ -36,7 +36,7 @@ namespace Template
         private const string DebugMarketingKey = "DebugMarketing";
 		private const string SoundEnabledKey = "SoundEnabled";
         private const string MusicEnabledKey = "MusicEnabled";
-        private const string SoundVolume = "Volume";
+        private const string SoundVolumeKey = "Volume";
         private const string HapticEnabledKey = "HapticEnabled";
         private const string PlayerNameKey = "PlayerName";
         private const string TotalInterstitialWatchedKey = "TotalInterstitialWatched";
@@ -54,7 +54,7 @@ namespace Template
         private const string GameManagerDebugMarketingKey  = GameManagerKey + "_" + DebugMarketingKey;
         private const string GameManagerSoundEnabledKey = GameManagerKey + "_" + SoundEnabledKey;
         private const string GameManagerMusicEnabledKey = GameManagerKey + "_" + MusicEnabledKey;
-        private const string GameManagerSoundVolumeKey = GameManagerKey + "_" + SoundVolume;
+        private const string GameManagerSoundVolumeKey = GameManagerKey + "_" + SoundVolumeKey;
         private const string GameManagerHapticEnabledKey = GameManagerKey + "_" + HapticEnabledKey;
         private const string GameManagerPlayerNameKey = GameManagerKey + "_" + PlayerNameKey;
 		private const string GameManagerGdprAnalyticsKey = GameManagerKey + "_" + GdprAnalyticsKey;
@@ -805,9 +805,7 @@ namespace Template
 
         private void ShowInterstitialAdvert(AdvertServedReason reason, Action onFinished)
 		{
-            Action fail;
-            
-			fail = () => {
+            Action onWatched = () => {
 				InterstitialShownTime = SecondsSinceStartup;
 				GameCountSinceAdvert = 0;
 				OnInterstitialWatched(reason);
@@ -816,7 +814,7 @@ namespace Template
 					onFinished();
 			};
 
-            ShowAdvert(AdType.Interstitial, reason, fail, fail, () => {
+            ShowAdvert(AdType.Interstitial, reason, onWatched, onWatched, () => {
 				if (onFinished != null)
 					onFinished();
 				OnInterstitialFailed(reason);
@@ -1007,21 +1005,14 @@ namespace Template
         private IEnumerator WaitForLoadActions(IScene scene)
         {
             float abortTime = SecondsSinceStartup + MaximumAdvertWaitTime;
-            float alertTime = SecondsSinceStartup;
 
             if (AdvertManager.Available)
             {
                 while (!AdvertManager.Activated && !AdvertManager.Failed && SecondsSinceStartup < abortTime)
                 {
-                    if(SecondsSinceStartup >= alertTime)
-                    {
-                        alertTime += 0.5f;
-                    }
-
                     yield return null;
                 }
 
-                var error = AdvertManager.Failed;
 				bool loadingGdpr = false;
 
 				if (GdprApplicable)
@@ -1060,19 +1051,10 @@ namespace Template
 					yield return null;
 				}
 
-                alertTime = SecondsSinceStartup;
-
                 while (AdvertManager.RequestCount > 0 && SecondsSinceStartup < abortTime)
                 {
-                    if(SecondsSinceStartup >= alertTime)
-                    {
-                        alertTime += 0.5f;
-                    }
-
                     yield return null;
                 }
-
-                var count = AdvertManager.RequestCount;
             }
 
             TemplateInitialiser.UnloadLogoSplash();
@@ -1247,7 +1229,7 @@ namespace Template
 
                 const AdvertServedReason advertServedReason = AdvertServedReason.StartGame;
 
-                if (!DisplayRequest() && InterstialBeforeGame && CanShowInterstitialForReason(advertServedReason) && IsInterstitialApplicable(advertServedReason))
+                if (!DisplayRequest() && InterstitialBeforeGame && CanShowInterstitialForReason(advertServedReason) && IsInterstitialApplicable(advertServedReason))
                 {
                     if (CanShowAdvert(AdType.Interstitial))
                     {
@@ -1487,20 +1469,20 @@ namespace Template
         {
             get
             {
-                var unlimitedContinues = MaximumContinueCount == 0 || ContinueCount < MaximumContinueCount;
+                var continuesRemaining = MaximumContinueCount == 0 || ContinueCount < MaximumContinueCount;
                 var shareAvailable = (ContinueButtonsState & ContinueButton.Share) == ContinueButton.Share;
-                var controlsCorrect = shareAvailable || CanShowAdvert(AdType.VideoReward);
+                var continueButtonAvailable = shareAvailable || CanShowAdvert(AdType.VideoReward);
 
-                return controlsCorrect && unlimitedContinues && ContinueGameConditionsMet && ContinueGameAllowed;
+                return continueButtonAvailable && continuesRemaining && ContinueGameConditionsMet && ContinueGameAllowed;
             }
         }
 
-        bool InterstialBeforeGame
+        bool InterstitialBeforeGame
         {
 			get { return false; }
         }
 
-        bool InterstialAfterGame
+        bool InterstitialAfterGame
         {
 			get { return true; }
         }
@@ -1737,7 +1719,7 @@ namespace Template
         {
             const AdvertServedReason advertServedReason = AdvertServedReason.StopGame;
 
-            if (InterstialAfterGame && CanShowInterstitialForReason(advertServedReason) && IsInterstitialApplicable(advertServedReason))
+            if (InterstitialAfterGame && CanShowInterstitialForReason(advertServedReason) && IsInterstitialApplicable(advertServedReason))
             {
                 if (CanShowAdvert(AdType.Interstitial))
                 {
@@ -2747,16 +2729,12 @@ namespace Template
 
             private void SetupAgeAccess()
 			{
-                var state = gameManager.GdprAgeConfirmed;
-                
-                PanelData.acceptButton.pressEnabled.Value = state;
+                PanelData.acceptButton.pressEnabled.Value = gameManager.GdprAgeConfirmed;
 			}
 
             private void SetupAccessSend()
             {
-                var state = !string.IsNullOrEmpty(name) && EmailHelper.ValidateAddress(ref email);
-
-                PanelData.sendButton.pressEnabled.Value = state;
+                PanelData.sendButton.pressEnabled.Value = !string.IsNullOrEmpty(name) && EmailHelper.ValidateAddress(ref email);
             }
 
 			private void OnClose()
@@ -3060,15 +3038,15 @@ namespace Template
 
             private bool BounceAndBadge(TemplateStoreManager storeManager)
             {
-                bool bounceAllowed = false;
+                bool badgeShown = false;
 
-                bounceAllowed |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Environment, PanelData.storeEnvironmentBounce, PanelData.storeEnvironmentButtonBadgeSelector, PanelData.storeEnvironmentBadgeText, !bounceAllowed);
-                bounceAllowed |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Special, PanelData.storeSpecialBounce, PanelData.storeSpecialButtonBadgeSelector, PanelData.storeSpecialBadgeText, !bounceAllowed);
-                bounceAllowed |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Premium, PanelData.storePremiumBounce, PanelData.storePremiumButtonBadgeSelector, PanelData.storePremiumBadgeText, !bounceAllowed);
-                bounceAllowed |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Basic, PanelData.storeBasicBounce, PanelData.storeBasicButtonBadgeSelector, PanelData.storeBasicBadgeText, !bounceAllowed);
-                bounceAllowed |= BounceAndBadgeCombined(storeManager, PanelData.storeCombinedBounce, PanelData.storeCombinedButtonBadgeSelector, PanelData.storeCombinedBadgeText, !bounceAllowed);
+                badgeShown |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Environment, PanelData.storeEnvironmentBounce, PanelData.storeEnvironmentButtonBadgeSelector, PanelData.storeEnvironmentBadgeText, !badgeShown);
+                badgeShown |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Special, PanelData.storeSpecialBounce, PanelData.storeSpecialButtonBadgeSelector, PanelData.storeSpecialBadgeText, !badgeShown);
+                badgeShown |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Premium, PanelData.storePremiumBounce, PanelData.storePremiumButtonBadgeSelector, PanelData.storePremiumBadgeText, !badgeShown);
+                badgeShown |= BounceAndBadgeProductClass(storeManager, TemplateStoreManager.ProductClass.Basic, PanelData.storeBasicBounce, PanelData.storeBasicButtonBadgeSelector, PanelData.storeBasicBadgeText, !badgeShown);
+                badgeShown |= BounceAndBadgeCombined(storeManager, PanelData.storeCombinedBounce, PanelData.storeCombinedButtonBadgeSelector, PanelData.storeCombinedBadgeText, !badgeShown);
 
-                return bounceAllowed;
+                return badgeShown;
             }
 
             private void OnCurrencyChange(TemplateStoreManager.CurrencyChangeNotification notification)
@@ -3622,18 +3600,18 @@ namespace Template
 
                             var pageMode = storeManager.GetProductClassPageMode(productClass);
                             UiDataStorageNodeList pageList;
-                            int pageCount;
+                            int productsPerPage;
 
                             switch (pageMode)
                             {
                                 case TemplateStoreManager.PageMode.Nine:
 									pageList = PanelData.pageListX9;
-                                    pageCount = 9;
+                                    productsPerPage = 9;
 									break;
 
                                 case TemplateStoreManager.PageMode.Four:
 									pageList = PanelData.pageListX4;
-                                    pageCount = 4;
+                                    productsPerPage = 4;
 									break;
 
                                 default:
@@ -3645,7 +3623,7 @@ namespace Template
 
 							foreach (var product in productList)
 							{
-                                if (count == pageCount)
+                                if (count == productsPerPage)
 								{
 									page++;
 
@@ -3686,7 +3664,7 @@ namespace Template
                         HapticFeedback.ImpactVibrate(HapticFeedback.ImpactStyle.Medium);
                     };
 
-					PanelData.productsPageSnap.instanceDraggedOverLimit += (indentifier, limit, held) => {
+					PanelData.productsPageSnap.instanceDraggedOverLimit += (identifier, limit, held) => {
 						if (limit.x < 0.0f && !held)
 						{
 							BackOut(gameManager);
@@ -3725,8 +3703,6 @@ namespace Template
 
                             if (PanelData.purchaseEffectBounceAnimation.Assigned)
 							{
-								var rectangle = cell.Transform.FirstInstanceRectangle;
-
 								PanelData.purchaseEffectTransform.FollowOtherElement(cell.Transform, UiDataStorageNodeTransform.FollowMode.Rectangle);
 								PanelData.purchaseEffectBounce.animation.Value = PanelData.purchaseEffectBounceAnimation.AssignedValue;
 							}
@@ -3967,8 +3943,7 @@ namespace Template
                 foreach (var product in storeManager.ProductMap[productClass])
                 {
                     var cell = productCellMap[product];
-                    var state = cell.StateSelector;
-                    state.CurrentState = GetProductState(storeManager, product);
+                    cell.StateSelector.CurrentState = GetProductState(storeManager, product);
                 }
             }
 
