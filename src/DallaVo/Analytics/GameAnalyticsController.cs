@@ -166,7 +166,7 @@ namespace DallaVo.Analytics
 	        }
         }
 
-        private static void AddEventDataParamater(Dictionary<string, object> eventData, string key, List<string> parameterList)
+        private static void AddEventDataParameter(Dictionary<string, object> eventData, string key, List<string> parameterList)
         {
 	        if (GetEventDataString(eventData, key, out var value))
 	        {
@@ -184,20 +184,20 @@ namespace DallaVo.Analytics
             int index = 0;
             while (eventData.ContainsKey(index.ToString()))
             {
-                AddEventDataParamater(eventData, index.ToString(), parameterList);
+                AddEventDataParameter(eventData, index.ToString(), parameterList);
                 index++;
             }
 
             if (parameterList.Count > 0)
             {
-                var firstParameter = string.Join(":", parameterList.ToArray());
+                var designEventId = string.Join(":", parameterList.ToArray());
 				if (GetEventDataFloat(eventData, AnalyticsManager.ValueParameterKey, out var value))
 				{
-					GameAnalytics.NewDesignEvent(firstParameter, value);
+					GameAnalytics.NewDesignEvent(designEventId, value);
 				}
 				else
 				{
-					GameAnalytics.NewDesignEvent(firstParameter);
+					GameAnalytics.NewDesignEvent(designEventId);
 				}
             }
         }

@@ -83,7 +83,7 @@ namespace DallaVo.AssetManagement
                 this.PersistManagedObject(assetLoader);
             }
 
-            assetLoader.asset = assetName;
+            assetLoader.assetName = assetName;
 
 			// Setup callbacks
 	        assetLoader.Parent = (AssetLoader)parentHandle;
@@ -340,7 +340,7 @@ namespace DallaVo.AssetManagement
 	        private Action<object> completionAction;
 	        private AssetLoader parent;
 	        private bool released, finished;
-            public string asset;
+            public string assetName;
 
             public int ReferenceCount { get; private set; }
 	        public bool Finalised => ReferenceCount == 0;
@@ -425,14 +425,7 @@ namespace DallaVo.AssetManagement
 
 		        if (ExceptionAction != null)
 		        {
-			        try
-			        {
-				        ExceptionAction.Invoke(exception);
-			        }
-			        catch (Exception)
-			        {
-				        throw;
-			        }
+			        ExceptionAction.Invoke(exception);
 		        }
                 finished = true;
                 Finalise();

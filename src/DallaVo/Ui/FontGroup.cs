@@ -34,8 +34,7 @@ namespace DallaVo.Ui
 		{
 			get
 			{
-				var n = fontsBySize.Length - 1;
-				return fontsBySize[n];
+				return fontsBySize[fontsBySize.Length - 1];
 			}
 		}
 

@@ -57,8 +57,6 @@ namespace DallaVo.Ui
             Rectangle,
         }
 
-        public Rect FirstInstanceRectangle => default(Rect);
-
         public void FollowOtherElement(UiDataStorageNodeTransform other, FollowMode mode)
         {
         }
