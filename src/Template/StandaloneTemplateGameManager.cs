@@ -675,9 +675,7 @@ namespace Template
                 // Send is enabled only when a name is given and the e-mail address passes
                 // validation. The address is passed by ref, so the validator can rewrite the
                 // stored value.
-                var sendActive = !String.IsNullOrEmpty(name) && DallaVo.Helper.EmailHelper.ValidateAddress(ref email);
-                
-                PanelData.sendButton.pressEnabled.Value = sendActive;
+                PanelData.sendButton.pressEnabled.Value = !String.IsNullOrEmpty(name) && DallaVo.Helper.EmailHelper.ValidateAddress(ref email);
             }
             
             private void OnClose()

@@ -120,18 +120,18 @@ namespace DallaVo.Analytics
 		        status = GAProgressionStatus.Undefined;
 	        }
 
-	        var firstParameter = GetEventDataString(eventData, AnalyticsManager.FirstParameterKey, out var firstValue);
-			var secondParameter = GetEventDataString(eventData, AnalyticsManager.SecondParameterKey, out var secondValue);
-			var thirdParameter = GetEventDataString(eventData, AnalyticsManager.ThirdParameterKey, out var thirdValue);
-			var scoreParameter = GetEventDataInteger(eventData, AnalyticsManager.ScoreParameterKey, out var scoreValue);
+	        var hasFirst = GetEventDataString(eventData, AnalyticsManager.FirstParameterKey, out var firstValue);
+			var hasSecond = GetEventDataString(eventData, AnalyticsManager.SecondParameterKey, out var secondValue);
+			var hasThird = GetEventDataString(eventData, AnalyticsManager.ThirdParameterKey, out var thirdValue);
+			var hasScore = GetEventDataInteger(eventData, AnalyticsManager.ScoreParameterKey, out var scoreValue);
 
-			if (firstParameter)
+			if (hasFirst)
             {
-				if (secondParameter)
+				if (hasSecond)
 				{
-					if (thirdParameter)
+					if (hasThird)
 					{
-						if (scoreParameter)
+						if (hasScore)
 						{
 							GameAnalytics.NewProgressionEvent(status, firstValue, secondValue, thirdValue, scoreValue);
 						}
@@ -142,7 +142,7 @@ namespace DallaVo.Analytics
 					}
 					else
 					{
-						if (scoreParameter)
+						if (hasScore)
 						{
 							GameAnalytics.NewProgressionEvent(status, firstValue, secondValue, scoreValue);
 						}
@@ -154,7 +154,7 @@ namespace DallaVo.Analytics
 				}
 				else
 				{
-					if (scoreParameter)
+					if (hasScore)
 					{
 						GameAnalytics.NewProgressionEvent(status, firstValue, scoreValue);
 					}
